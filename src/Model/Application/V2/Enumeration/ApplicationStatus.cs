@@ -1,0 +1,45 @@
+using System.ComponentModel;
+
+namespace Zenlaria.Lms.App.LoanApplication.UI.Model.Application.V2.Enumeration;
+
+/// <summary>
+/// None is zero; numbers are not in workflow order, so compare statuses by member, not by size.
+/// </summary>
+public enum ApplicationStatus
+{
+    [Description( "None" )]
+    None = 0,
+
+    [Description( "In Progress" )]
+    InProgress = 1,
+
+    [Description( "Offer Submitted" )]
+    OfferSubmitted = 2,
+
+    [Description( "Withdrawn" )]
+    Withdrawn = 3,
+
+    [Description( "Application Submitted" )]
+    ApplicationSubmitted = 4,
+
+    [Description( "Submit Error" )]
+    SubmitError = 5,
+
+    [Description( "Expired" )]
+    Expired = 6,
+
+    [Description( "Application Created" )]
+    AppCreated = 7,
+
+    [Description( "Denied" )]
+    Denied = 8,
+
+    [Description( "Offer not Presented" )]
+    OfferNotPresented = 9,
+    
+    /// <summary>
+    /// InPreQual is 10, the latest value, though pre-qualification comes before the other stages.
+    /// </summary>
+    [Description( "Pre-Qualification" )]
+    InPreQual = 10
+}

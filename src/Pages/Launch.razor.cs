@@ -1,0 +1,47 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Components;
+using Zenlaria.Lms.App.LoanApplication.UI.Core;
+using Zenlaria.Lms.App.LoanApplication.UI.Model;
+using Zenlaria.Lms.App.LoanApplication.UI.Providers;
+
+namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
+{
+    [Route("/launch/{ApplicationId:guid}")]
+    public partial class Launch
+    {
+        [Parameter] public Guid ApplicationId { get; set; }
+
+        [Inject] private LoanApplicationProvider ApplicationProvider{ get; set; }
+
+        [Inject] private SessionContext SessionContext { get; set; }
+
+        [Inject] private Navigation Navigation { get; set; }
+
+        protected override async Task OnInitializedAsync()
+        {
+            var launchActions = await ApplicationProvider.GetLaunchActions(ApplicationId);
+            switch (launchActions.Type)
+            {
+                case LaunchActionType.PreQualification:
+                    Navigation.PreQualApplication(ApplicationId);
+                    break;
+                case LaunchActionType.Continue:
+                    Navigation.OpenApplication(ApplicationId, ApplicationStartSection.General);
+                    break;
+                case LaunchActionType.Login:
+                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId);
+                    break;
+                case LaunchActionType.Logout:
+                    await SessionContext.ClearLogin();
+                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId);
+                    break;
+                default:
+                    Navigation.OpenAccessError();
+                    break;
+            }
+            
+            await base.OnInitializedAsync();
+        }
+    }
+}
