@@ -8,10 +8,8 @@ using Zenlaria.Lms.App.LoanApplication.UI.Core;
 using Zenlaria.Lms.App.LoanApplication.UI.Core.Validation;
 using Zenlaria.Lms.Api.Enumeration;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection;
-using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.IncomeSourceSection;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.LoanApplicationLinkSection;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.VehiclePropertySection;
-using Zenlaria.Lms.App.LoanApplication.UI.Components.Shared;
 using Zenlaria.Lms.App.LoanApplication.UI.Model;
 using Zenlaria.Lms.App.LoanApplication.UI.Providers;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
@@ -161,10 +159,10 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
     {
         var result = true;
 
-        var applicationId = await LoanApplicationProvider.GetExistingApplicationId();
+        var applicationId = await LoanApplicationProvider.GetExistingApplicationId(CancellationToken.None);
         if (applicationId != null)
         {            
-            var storeLocation =  (await LoanApplicationProvider.ResolveStore(applicationId.Value, 0))?.ResolvedStoreLocation;
+            var storeLocation =  (await LoanApplicationProvider.ResolveStore(applicationId.Value, 0, CancellationToken.None))?.ResolvedStoreLocation;
             if(storeLocation == null || storeLocation == 0 ) 
                 result = false;            
             else 
@@ -252,7 +250,7 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
                         {
                             // An application that does not belong to a store is withdrawn before
                             // redirecting, so it is not left open.
-                            await LoanApplicationProvider.WithdrawApplication(this.NavigationContext.Application.ApplicationId);
+                            await LoanApplicationProvider.WithdrawApplication(this.NavigationContext.Application.ApplicationId, CancellationToken.None);
                             await Task.Run(() => NavigationManager.NavigateTo("/errors/no_products_available", false, false));
                             return;
                         }
@@ -300,7 +298,8 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
         await this.LoanApplicationService.SaveSelectedConsents(
             this.NavigationContext.Application,
             this.NavigationContext.CurrentSection,
-            (uint)this.NavigationContext.Application.NumberOfBorrowers);
+            (uint)this.NavigationContext.Application.NumberOfBorrowers,
+            CancellationToken.None);
 
         if (!sectionDetails.CancelNavigation)
         {
@@ -323,7 +322,8 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
         await this.LoanApplicationService.SaveSelectedConsents(
             this.NavigationContext.Application,
             this.NavigationContext.CurrentSection,
-            (uint)this.NavigationContext.Application.NumberOfBorrowers);
+            (uint)this.NavigationContext.Application.NumberOfBorrowers,
+            CancellationToken.None);
 
         // Identify if we should attempt to send the loan app link text message
         bool? sendLoanAppLink = this.NavigationContext.Application.LoanApplicationLinkSection.Data.LoanApplicationLink;
@@ -345,7 +345,7 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
             this.NavigationContext.Application,
             CancellationToken.None,
             1);
-        await LoanApplicationService.PreQualInitialSubmit(this.NavigationContext.Application.ApplicationId);
+        await LoanApplicationService.PreQualInitialSubmit(this.NavigationContext.Application.ApplicationId, CancellationToken.None);
 
         Console.WriteLine("{* SectionEditForm.SubmitPreQualification *} PreQual has been submitted");
 
@@ -379,7 +379,8 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
         await this.LoanApplicationService.SaveSelectedConsents(
             this.NavigationContext.Application,
             this.NavigationContext.CurrentSection,
-            (uint)this.NavigationContext.Application.NumberOfBorrowers);
+            (uint)this.NavigationContext.Application.NumberOfBorrowers,
+            CancellationToken.None);
 
         // The borrower count goes up only after the current data and consents have been saved
         // under the old count, and then the flow restarts at the General section for the new
@@ -444,7 +445,8 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
             {
                 await LoanApplicationService.SendLoanApplicationLink(
                     NavigationContext.Application.ApplicationId,
-                    phoneNumber);
+                    phoneNumber,
+                    CancellationToken.None);
                 wasLoanAppLinkTextMessageSent = true;
             }
         }

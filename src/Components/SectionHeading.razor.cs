@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Zenlaria.Lms.App.LoanApplication.UI.Model;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
-using Zenlaria.Lms.App.LoanApplication.UI.Services.Application;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Components;
 

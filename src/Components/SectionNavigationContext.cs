@@ -14,7 +14,7 @@ public class SectionNavigationContext : IDisposable
 {
     private readonly NavigationManager navigationManager;
     private readonly Model.LoanApplication application;
-    private readonly ApplicationDataV2 applicationV2;
+    private readonly Model.Application.ApplicationModelV2 applicationV2;
 
     private ApplicationSectionType[] availableSectionTypes;
     private ApplicationSectionType currentSectionType;
@@ -29,7 +29,7 @@ public class SectionNavigationContext : IDisposable
         this.navigationManager = navigationManager ?? throw new ArgumentNullException(nameof(navigationManager));
         this.application = application ?? throw new ArgumentNullException(nameof(application));
 
-        this.applicationV2 = new ApplicationDataV2();
+        this.applicationV2 = new Model.Application.ApplicationModelV2();
         this.startSection = startSection;
 
         // Must run before the section lists are built, because both lists read
@@ -60,7 +60,7 @@ public class SectionNavigationContext : IDisposable
     }
 
     public Model.LoanApplication Application => this.application;
-    public ApplicationDataV2 ApplicationV2 => this.applicationV2;
+    public Model.Application.ApplicationModelV2 ApplicationV2 => this.applicationV2;
     public ApplicationSectionType CurrentSection => this.currentSectionType;
 
     public ApplicationSectionType[] AvailableSectionTypes => this.availableSectionTypes;

@@ -171,7 +171,7 @@ namespace ConvertApp
             _mod_v2.PrimaryApplicant.DocumentResponses = _mod_v1.Applicant.DocumentResponses;
             // The new list is replaced on the next line, so a null source leaves this property
             // null.
-            _mod_v2.PrimaryApplicant.ApplicationConsentDocs = new List<ApplicationConsentDocumentResponseModel>();
+            _mod_v2.PrimaryApplicant.ApplicationConsentDocs = new List<ApplicationConsentDocumentActionsResponseModel>();
             _mod_v2.PrimaryApplicant.ApplicationConsentDocs = _mod_v1.Applicant.ApplicationConsentDocs;
             _mod_v2.PrimaryApplicant.Misc = _mod_v1.Applicant.Misc;
             _mod_v2.PrimaryApplicant.PersonalProperty = _mod_v1.PersonalProperty;

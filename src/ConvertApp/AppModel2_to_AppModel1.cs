@@ -71,7 +71,7 @@ namespace ConvertApp
             _appModel.Applicant.Card = app2Model.Card;
 
             _appModel.Applicant.DocumentResponses = app2Model.DocumentResponses;
-            _appModel.Applicant.ApplicationConsentDocs = new List<ApplicationConsentDocumentResponseModel>();
+            _appModel.Applicant.ApplicationConsentDocs = new List<ApplicationConsentDocumentActionsResponseModel>();
             _appModel.Applicant.ApplicationConsentDocs = app2Model.ApplicationConsentDocs;
             _appModel.Applicant.Misc = app2Model.Misc;
             // Sets the same value Applicant already assigned.

@@ -21,10 +21,8 @@ using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.PreQualS
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.StoreSelectionSection;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.SupplementalSection;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.VehiclePropertySection;
-using Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.VehiclePropertySection.VehiclePropertyModal;
 using Zenlaria.Lms.App.LoanApplication.UI.Model;
 using Zenlaria.Lms.App.LoanApplication.UI.Model.Application;
-using Zenlaria.Lms.App.LoanApplication.UI.Model.Consent;
 using Zenlaria.Lms.App.LoanApplication.UI.Providers;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
 using System;
@@ -141,7 +139,7 @@ public class LoanApplicationService
 	public async Task<Model.LoanApplication> Load(Guid applicationId, CancellationToken cancellation)
 	{
 		// get application
-		var version = await this.loanApplicationProvider.GetApplicationVersion(applicationId);
+		var version = await this.loanApplicationProvider.GetApplicationVersion(applicationId, cancellation);
 
         ApplicationModel applicationModelV1 = null;
         ApplicationModelV2 applicationModelV2 = null;
@@ -160,14 +158,14 @@ public class LoanApplicationService
 			switch (version)
 			{
 				case 1:
-					applicationModelV1 = await this.loanApplicationProvider.GetApplication(applicationId);
-					coBorrowerApplicationModelV1 = await this.loanApplicationProvider.GetApplication(applicationId);
+					applicationModelV1 = await this.loanApplicationProvider.GetApplication(applicationId, cancellation);
+					coBorrowerApplicationModelV1 = await this.loanApplicationProvider.GetApplication(applicationId, cancellation);
 					break;
 				// Version 2 is converted to the version 1 shape so every section mapper handles
 				// one model type. The converter runs twice to give the co-borrower its own copy,
 				// for the same reason as above.
 				case 2:
-					applicationModelV2 = await this.loanApplicationProvider.GetApplicationV2(applicationId);
+					applicationModelV2 = await this.loanApplicationProvider.GetApplicationV2(applicationId, cancellation);
 
 					applicationModelV1 = new global::ConvertApp.AppModel2_to_AppModel1(applicationModelV2).ConvertedApplicationV1Model;
 					coBorrowerApplicationModelV1 = new ConvertApp.AppModel2_to_AppModel1(applicationModelV2).ConvertedApplicationV1Model;
@@ -352,15 +350,15 @@ public class LoanApplicationService
 
 		var applicationModel = new ApplicationModel();
 
-		this.generalSectionMapper.MapToApplication(applicationModel, application.GeneralSection.Data, version: 1);
-		this.addressSectionMapper.MapToApplication(applicationModel, application.AddressSection.Data, version: 1);
-		this.incomeSectionMapper.MapToApplication(applicationModel, application.IncomeSection.Data, version: 1);
-		this.bankSectionMapper.MapToApplication(applicationModel, application.BankSection.Configuration, application.BankSection.Data, version: 1);
-		this.identificationSectionMapper.MapToApplication(applicationModel, application.IdentificationSection.Data, version: 1);
-		this.supplmentalSectionMapper.MapToApplication(applicationModel, application.SupplementalSection.Data, version: 1);
-		this.loanRequestSectionMapper.MapToApplication(applicationModel, application.LoanRequestSection.Data, version: 1);
+		this.generalSectionMapper.MapToApplication(applicationModel, application.GeneralSection.Data, numberOfBorrowers: 1);
+		this.addressSectionMapper.MapToApplication(applicationModel, application.AddressSection.Data, numberOfBorrowers: 1);
+		this.incomeSectionMapper.MapToApplication(applicationModel, application.IncomeSection.Data, numberOfBorrowers: 1);
+		this.bankSectionMapper.MapToApplication(applicationModel, application.BankSection.Configuration, application.BankSection.Data, numberOfBorrowers: 1);
+		this.identificationSectionMapper.MapToApplication(applicationModel, application.IdentificationSection.Data, numberOfBorrowers: 1);
+		this.supplmentalSectionMapper.MapToApplication(applicationModel, application.SupplementalSection.Data, numberOfBorrowers: 1);
+		this.loanRequestSectionMapper.MapToApplication(applicationModel, application.LoanRequestSection.Data, numberOfBorrowers: 1);
 		this.personalPropertySectionMapper.MapToApplication(applicationModel, application.PersonalPropertySection.Data);
-		this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.VehiclePropertySection.Data, application.VehiclePropertySectionData, version: 1);
+		this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.VehiclePropertySection.Data, application.VehiclePropertySectionData, numberOfBorrowers: 1);
 		this.preQualSectionMapper.MapToApplication(applicationModel, application.PreQualificationSection.Data);
 
 
@@ -387,13 +385,13 @@ public class LoanApplicationService
 			update_coBorrower_as_main_applicant = true;
 
             // map coborrower application as main application - since it'is treated like main application
-            this.generalSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.GeneralSection.Data, version: numberOfBorrowers);
+            this.generalSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.GeneralSection.Data, numberOfBorrowers: numberOfBorrowers);
 			
 			// Every else branch below writes to Coborrowers[0]. It relies on the general mapping
 			// above to create that entry when version is greater than 1.
 			if (application.CoborrowerApplication.AddressSection.Data != default && application.CoborrowerApplication.AddressSection.Data.Address != default)
 			{
-                this.addressSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.AddressSection.Data, version: numberOfBorrowers);
+                this.addressSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.AddressSection.Data, numberOfBorrowers: numberOfBorrowers);
 			}
 			else
 			{
@@ -405,7 +403,7 @@ public class LoanApplicationService
 			
 			if (application.CoborrowerApplication.IncomeSection.Data != default)
 			{
-				this.incomeSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.IncomeSection.Data, version: numberOfBorrowers);
+				this.incomeSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.IncomeSection.Data, numberOfBorrowers: numberOfBorrowers);
 			}
 			else
 			{
@@ -421,7 +419,7 @@ public class LoanApplicationService
 			
 			if (application.CoborrowerApplication.IdentificationSection.Data != default)
 			{
-				this.identificationSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.IdentificationSection.Data, version: numberOfBorrowers);
+				this.identificationSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.IdentificationSection.Data, numberOfBorrowers: numberOfBorrowers);
 			}
 			else
 			{
@@ -431,7 +429,7 @@ public class LoanApplicationService
 			
 			if (application.CoborrowerApplication.SupplementalSection.Data != default)
 			{
-				this.supplmentalSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.SupplementalSection.Data, version: numberOfBorrowers);
+				this.supplmentalSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.SupplementalSection.Data, numberOfBorrowers: numberOfBorrowers);
 			}
 			else
 			{
@@ -442,7 +440,7 @@ public class LoanApplicationService
 			
 			if (application.CoborrowerApplication.LoanRequestSection.Data != null)
 			{
-				this.loanRequestSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.LoanRequestSection.Data, version: numberOfBorrowers);
+				this.loanRequestSectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.LoanRequestSection.Data, numberOfBorrowers: numberOfBorrowers);
 			}
 			else
 			{
@@ -455,27 +453,27 @@ public class LoanApplicationService
             if (application?.VehiclePropertySection?.Configuration != default) // vehicle is not registered when the vehicle property section is not shown
 				if (application.CoborrowerApplication.VehiclePropertySection.Data != default)
 				{
-                    this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.VehiclePropertySection.Data, application.CoborrowerApplication.VehiclePropertySectionData, version: numberOfBorrowers);
+                    this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.CoborrowerApplication.VehiclePropertySection.Data, application.CoborrowerApplication.VehiclePropertySectionData, numberOfBorrowers: numberOfBorrowers);
                 }
 		}
 		else
 		{
-			this.generalSectionMapper.MapToApplication(applicationModel, application.GeneralSection.Data, version: 1);
-			this.addressSectionMapper.MapToApplication(applicationModel, application.AddressSection.Data, version: 1);
-			this.incomeSectionMapper.MapToApplication(applicationModel, application.IncomeSection.Data, version: 1);
+			this.generalSectionMapper.MapToApplication(applicationModel, application.GeneralSection.Data, numberOfBorrowers: 1);
+			this.addressSectionMapper.MapToApplication(applicationModel, application.AddressSection.Data, numberOfBorrowers: 1);
+			this.incomeSectionMapper.MapToApplication(applicationModel, application.IncomeSection.Data, numberOfBorrowers: 1);
 			// Bank data is skipped when its section is hidden, because a hidden section has no
 			// configuration to map with.
 			if (application.BankSection.Configuration != default) // bank is not registered when the bank section is not shown
 			{
-				this.bankSectionMapper.MapToApplication(applicationModel, application.BankSection.Configuration, application.BankSection.Data, version: 1);
+				this.bankSectionMapper.MapToApplication(applicationModel, application.BankSection.Configuration, application.BankSection.Data, numberOfBorrowers: 1);
 			}
 				
-			this.identificationSectionMapper.MapToApplication(applicationModel, application.IdentificationSection.Data, version: 1);
-			this.supplmentalSectionMapper.MapToApplication(applicationModel, application.SupplementalSection.Data, version: 1);
-			this.loanRequestSectionMapper.MapToApplication(applicationModel, application.LoanRequestSection.Data, version: 1);
+			this.identificationSectionMapper.MapToApplication(applicationModel, application.IdentificationSection.Data, numberOfBorrowers: 1);
+			this.supplmentalSectionMapper.MapToApplication(applicationModel, application.SupplementalSection.Data, numberOfBorrowers: 1);
+			this.loanRequestSectionMapper.MapToApplication(applicationModel, application.LoanRequestSection.Data, numberOfBorrowers: 1);
 			this.personalPropertySectionMapper.MapToApplication(applicationModel, application.PersonalPropertySection.Data);
 			if(application?.VehiclePropertySection?.Configuration != default) // vehicle is not registered when the vehicle property section is not shown
-				this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.VehiclePropertySection.Data, application.VehiclePropertySectionData, version: 1);
+				this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.VehiclePropertySection.Data, application.VehiclePropertySectionData, numberOfBorrowers: 1);
 			
 			this.preQualSectionMapper.MapToApplication(applicationModel, application.PreQualificationSection.Data);
 		}
@@ -847,7 +845,7 @@ public class LoanApplicationService
 		var loadingHelper = new ConfigurationLoadingHelper(strings, sectionType, configurationModel, consentConfiguration, applicationId, sessionContext);
 		if (loadingHelper.IsVisible == false)
 		{
-			return new LoanApplicationSection<TSectionData, TSectionConfiguration>(section, configuration: default);
+			return new LoanApplicationSection<TSectionData, TSectionConfiguration>(section, Configuration: default);
 		}
 
 		// The configuration loader gets a default token, so the caller's cancellation does not

@@ -25,11 +25,11 @@ public class PhoneVerificationService
         var request = new PhoneVerifyRequest
         {
             PhoneNumber = phoneNumber,
-            Type = Api.Enumeration.TriggerCategory.NotSpecified,
+            Type = MessageTriggerCategory.NotSpecified,
             GroupType = Api.Enumeration.Sbt.SbtGroupType.NotSpecified
         };
 
-        var response = await phoneVerifyProvider.BeginVerification(request);
+        var response = await phoneVerifyProvider.BeginVerification(request, CancellationToken.None);
         
         // The event is recorded before the response is read, so skips and failures are logged as
         // well.
@@ -79,7 +79,7 @@ public class PhoneVerificationService
             Pin = pin
         };
 
-        var response = await phoneVerifyProvider.ConfirmVerification(confirmRequest);
+        var response = await phoneVerifyProvider.ConfirmVerification(confirmRequest, CancellationToken.None);
 
         await tracker.RecordEvent("ConfirmVerification", new {applicationId, phoneNumber, response});
 

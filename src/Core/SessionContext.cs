@@ -77,7 +77,7 @@ public class SessionContext
     /// <summary>
     /// Browser storage is updated before OnLoginChanged fires, so listeners see a consistent state.
     /// </summary>
-    public async Task CompleteLogin(string userName, string token, UserKind userKind = UserKind.NotSpecified)
+    public async Task CompleteLogin(string userName, string token, UserKind userKind = Zenlaria.Lms.Api.Enumeration.UserKind.NotSpecified)
     {
         this.userName = userName;
         this.userKind = userKind;

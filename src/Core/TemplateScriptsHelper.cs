@@ -71,7 +71,7 @@ public class TemplateScriptsHelper
                 data.ActivityType = "SAVE";
             }
 
-            var resultObj = await templateScriptsProvider.UpdateBiocatch(data);
+            var resultObj = await templateScriptsProvider.UpdateBiocatch(data, CancellationToken.None);
 
             // Any status other than "updated" throws, and the scripts are then never marked
             // Loaded.
@@ -88,7 +88,7 @@ public class TemplateScriptsHelper
         {
             var iovationResult = await js.InvokeAsync<JsonElement>("getIoBlackbox");
             app.GeneralSection.Data.IovationBlackbox = iovationResult.GetProperty("blackbox").ToString();
-            await loanApplicationService.UpdateV2(app);
+            await loanApplicationService.UpdateV2(app, CancellationToken.None);
         }
     }
 

@@ -9,6 +9,6 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Model;
 public class PhoneVerifyRequest
 {
     public string PhoneNumber { get; set; }
-    public TriggerCategory Type { get; set; }
+    public MessageTriggerCategory Type { get; set; }
     public SbtGroupType GroupType { get; set; }
 }

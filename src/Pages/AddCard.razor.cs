@@ -40,7 +40,7 @@ public partial class AddCard : ComponentBase
 	#endregion
 
 	#region var
-	private Shared.Api.Models.Company.CreditCardProcessorSettingsResponse cardProcessorSettings;
+	private Zenlaria.Shared.Api.Models.Company.CreditCardProcessorSettingsResponse cardProcessorSettings;
 	[Parameter] public Guid? AppId { get; set; }
 	[Inject] private OffersProvider OffersProvider { get; set; }
 	[Inject] private CardProvider CardProvider { get; set; }
@@ -74,7 +74,7 @@ public partial class AddCard : ComponentBase
 			SessionContext.SetCustomer(customer);
 		}
 
-		cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings();
+		cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings(CancellationToken.None);
 		var knownAPIProcessors = new List<string>() { "tunl", "repay", "levlpay", "usagpay" };
 		if (knownAPIProcessors.Contains(cardProcessorSettings.ProviderName) || knownAPIProcessors.Contains(cardProcessorSettings.FundingName))
 		{
@@ -227,7 +227,7 @@ public partial class AddCard : ComponentBase
 	/// Called by RepayComp when the Repay form posts back. The cardSaved check stops a second
 	/// callback from saving the same card twice.
 	/// </summary>
-	private async Task SaveRepay(Shared.Api.Models.CardProcessing.Repay.RepayData repayData)
+	private async Task SaveRepay(Zenlaria.Shared.Api.Models.CardProcessing.Repay.RepayData repayData)
 	{
 		if (!cardSaved)
 		{
@@ -478,7 +478,7 @@ public partial class AddCard : ComponentBase
 			{
 				var response = new TunlCardAddResponse();
 				response = JsonConvert.DeserializeObject<TunlCardAddResponse>(data);
-				cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings();
+				cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings(CancellationToken.None);
 				if (response != null)
 				{
 					if (!cardSaved)
@@ -651,7 +651,7 @@ public partial class AddCard : ComponentBase
 			{
 				var response = new OmniaPayCardAddResponse();
 				response = JsonConvert.DeserializeObject<OmniaPayCardAddResponse>(data);
-				cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings();
+				cardProcessorSettings = await CardProvider.GetCreditCardProcessorSettings(CancellationToken.None);
 				if (response != null)
 				{
 					if (!cardSaved)

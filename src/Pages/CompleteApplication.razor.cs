@@ -86,16 +86,16 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
             }
             // sync all the app data to lms, the appinfo is 
             // required for the account aggregation
-            await ApplicationProvider.Sync(ApplicationId);
+            await ApplicationProvider.Sync(ApplicationId, CancellationToken.None);
 
             // Verify the customer identity pass or block actions based on the response
            
-                result = await IdentityVerifyProvider.VerifyPotentialFraud(ApplicationId);
+                result = await IdentityVerifyProvider.VerifyPotentialFraud(ApplicationId, CancellationToken.None);
             
             if (result == IdentityVerificationResult.Approve)
             {
                 ApplicationInitialSubmitResponseModel applicationInitialSubmitReponse;
-                applicationInitialSubmitReponse = await this.ApplicationProvider.InitialSubmit(ApplicationId);
+                applicationInitialSubmitReponse = await this.ApplicationProvider.InitialSubmit(ApplicationId, CancellationToken.None);
                 if (applicationInitialSubmitReponse.IsError)
                 {
                     NavigationManager.NavigateTo(errorLink, false, false);
@@ -105,13 +105,13 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                     // CXLMS-155: New Offers Page Migration
                     if (useNewOffers)
                     {
-                        await this.ApplicationProvider.SendDecisionEmail(ApplicationId);
+                        await this.ApplicationProvider.SendDecisionEmail(ApplicationId, CancellationToken.None);
 
                         NavigationManager.NavigateTo(declineLink, false, false);
                     }
                     else
                     {
-                        await this.ApplicationProvider.SendDecisionEmail(ApplicationId);
+                        await this.ApplicationProvider.SendDecisionEmail(ApplicationId, CancellationToken.None);
                         destination = $"loan-application/{ApplicationId}/decline";
                         var customerPortalAppUrl = new Uri(customerPortalUrl);
                         var requestDecline = await HandoffProvider.CreateHandOff(customerPortalAppUrl.Authority, destination);
@@ -122,7 +122,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                 else
                 {
                     // update the database to reflect we have resumed the identity verification
-                    await IdentityVerifyProvider.UpdateCustomerWorkflow(ApplicationId);
+                    await IdentityVerifyProvider.UpdateCustomerWorkflow(ApplicationId, CancellationToken.None);
                     destination = $"loan-application/{ApplicationId}/offers";
                     // CXLMS-155: New Offers Page Migration
                     if (useNewOffers)

@@ -17,7 +17,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
 
             if (firstRender)
             {
-                await HandoffService.Handoff(Token);
+                await HandoffService.Handoff(Token, CancellationToken.None);
             }
         }
 

@@ -20,7 +20,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            var launchActions = await ApplicationProvider.GetLaunchActions(ApplicationId);
+            var launchActions = await ApplicationProvider.GetLaunchActions(ApplicationId, CancellationToken.None);
             switch (launchActions.Type)
             {
                 case LaunchActionType.PreQualification:
@@ -30,11 +30,11 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                     Navigation.OpenApplication(ApplicationId, ApplicationStartSection.General);
                     break;
                 case LaunchActionType.Login:
-                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId);
+                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId, string.Empty);
                     break;
                 case LaunchActionType.Logout:
                     await SessionContext.ClearLogin();
-                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId);
+                    Navigation.OpenCustomerExistsGeneralPrompt(ApplicationId, string.Empty);
                     break;
                 default:
                     Navigation.OpenAccessError();

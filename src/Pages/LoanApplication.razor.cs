@@ -159,14 +159,14 @@ public class LoanApplication : ComponentBase
 			}
 
 			// dp They can bootstrap as many times as they wish
-			var app = await LoanApplicationService.Load(ApplicationId);
+			var app = await LoanApplicationService.Load(ApplicationId, CancellationToken.None);
 			application = app;
 
 			// The refinance check only runs for signed-in users who are not borrowers;
 			// refinanceLoanId stays null otherwise, which hides the refinance section.
 			if (SessionContext.IsAuthenticated && SessionContext.UserKind != UserKind.Borrower)
 			{
-				refinanceLoanId = await LoanApplicationService.CheckForRefinanceLoan(ApplicationId);
+				refinanceLoanId = await LoanApplicationService.CheckForRefinanceLoan(ApplicationId, CancellationToken.None);
 			}
 
 			StartSection ??= (int)ApplicationStartSection.Default; // dp Handles input values too - when user changes 'StartSection' query string manually
@@ -188,7 +188,7 @@ public class LoanApplication : ComponentBase
 
 			// Empty or whitespace script text skips all tracking setup, so the Biocatch and
 			// Iovation flags on the session are left unchanged.
-			var templateScripts = await TemplateScriptsProvider.GetTemplateScripts();
+			var templateScripts = await TemplateScriptsProvider.GetTemplateScripts(CancellationToken.None);
 
 			if (!string.IsNullOrWhiteSpace(templateScripts))
 			{

@@ -83,7 +83,7 @@ public class NewLoanApplication : ComponentBase
 		// created; a missing or blank code skips the check.
 		if (!string.IsNullOrWhiteSpace(QrCode))
 		{
-			var isValid = await ApplicationProvider.IsValidQrCode(QrCode);
+			var isValid = await ApplicationProvider.IsValidQrCode(QrCode, CancellationToken.None);
 
 			if (!isValid)
 			{
@@ -94,7 +94,7 @@ public class NewLoanApplication : ComponentBase
 
 		// The QR code is passed through even when null, so links without one still create an
 		// application.
-		var newApplicationId = await ApplicationProvider.NewApplicationV2(applicationV2, QrCode);
+		var newApplicationId = await ApplicationProvider.NewApplicationV2(applicationV2, QrCode, CancellationToken.None);
 		
 		var prequalFeatureFlag = await SystemProvider.GetFeatureFlag(SystemFlag.UnifiedPrequal);
 

@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Newtonsoft.Json;
-using Zenlaria.App.Components.Navigation;
+using Zenlaria.Lms.App.LoanApplication.UI.Components;
 using Zenlaria.App.Components.Providers;
 using Zenlaria.App.Components.Services;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.Offers;
@@ -151,7 +151,7 @@ public class Offers : ComponentBase, IDisposable
                 }
             }
 
-            var loanEstimate = await OffersProvider.GetRequiredPayment(refinanceLoanDetails.LoanHeaderId);
+            var loanEstimate = await OffersProvider.GetRequiredPayment(refinanceLoanDetails.LoanHeaderId, 0);
             requiredPaymentAmount = loanEstimate.PaymentAmountRequiredToRefinance;
 
             // If nothing has to be paid to refinance, the payment section is hidden (id 0) and the
@@ -558,7 +558,7 @@ public class Offers : ComponentBase, IDisposable
         {
             // The loader replaces the whole page until initialization finishes or while a
             // submission is in progress.
-            builder.OpenComponent<ZenlariaLoader>(0);
+            builder.OpenComponent<LoadingSpinner>(0);
             builder.AddAttribute(1, "After", (RenderFragment)(loader => loader.AddContent(2, loaderMessage)));
             builder.CloseComponent();
             return;

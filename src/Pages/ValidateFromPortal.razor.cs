@@ -36,7 +36,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
             if (isValidated)
             {
                 // registeret user vaildated app is open here and move to our general page.
-                Navigation.OpenApplication(ApplicationId, startSection: ApplicationStartSection.General, replaceUrl: false);
+                Navigation.OpenApplication(ApplicationId, startSection: ApplicationStartSection.General);
             }
             else
             {

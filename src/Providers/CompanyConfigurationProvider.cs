@@ -37,7 +37,7 @@ public class CompanyConfigurationProvider(SessionContext sessionContext)
     /// </summary>
     /// <param name="cancellation">A <see cref="CancellationToken"/> to observe while waiting for the task to complete.</param>
     /// <returns>A task that represents the asynchronous operation. The task result contains the company configuration as a Tuple object (item1, item2, item3).</returns>
-    public async Task<(string item1, string item2, string item3)> GetCompanySupportConfiguration(Guid applicationPublicKey, CancellationToken cancellation)
+    public async Task<(string Phone, string Email, string Url)> GetCompanySupportConfiguration(Guid applicationPublicKey, CancellationToken cancellation)
     {
         // The catch only rethrows, so an HTTP failure reaches the caller unchanged. It is there to
         // mark which exception type to expect.

@@ -68,7 +68,7 @@ public class CustomerProvider
     /// Posts the applicant's vehicle sections and returns the vehicles as the backend stored them;
     /// Flurl throws on a non-success status before any JSON is read.
     /// </summary>
-    public async Task<List<Zenlaria.Shared.Api.Models.Customer.CustomerVehicle>> SaveVehicles(Guid applicationId, List<VehiclePropertySection.VehiclePropertySectionData> customerVehicles, uint? storeId, CancellationToken cancellation = default)
+    public async Task<List<Zenlaria.Shared.Api.Models.Customer.CustomerVehicle>> SaveVehicles(Guid applicationId, List<Components.ApplicationSection.VehiclePropertySection.VehiclePropertySectionData> customerVehicles, uint? storeId, CancellationToken cancellation = default)
     {
         var resp = await sessionContext.RelatedProducts.ApiUrl
                                                 .WithHeader("x-api-key", sessionContext.ApiKey)

@@ -39,9 +39,9 @@ public class HandoffProvider : IHandoffProvider
     /// Asks the backend to prepare a handoff for the signed-in user; the expected referrer
     /// authority and target page are sent as given for the backend to use.
     /// </summary>
-    public async Task<PreparedHandoffRequest> CreateHandOff(string expectedReferrerAuthority, string targetRelativePage, CancellationToken cancellation)
+    public async Task<PreparedHandoffRequest> CreateHandOff(string targetDomain, string targetPage, CancellationToken cancellation)
     {
-        var payload = new { ExpectedReferrerAuthority = expectedReferrerAuthority, TargetRelativePage = targetRelativePage };
+        var payload = new { ExpectedReferrerAuthority = targetDomain, TargetRelativePage = targetPage };
         var response = await sessionContext.RelatedProducts.ApiUrl
                                                         .WithHeader("x-api-key", sessionContext.ApiKey)
                                                         .WithOAuthBearerToken(sessionContext.AuthenticationToken)

@@ -14,6 +14,7 @@ using Zenlaria.Shared.Api.Models.LoanModel.AncillaryProducts;
 using Zenlaria.Shared.Api.Models.LoanModel;
 using Zenlaria.Shared.Api.Models.System;
 using FundingMethodEnum = Zenlaria.Shared.Api.Models.CustomerPortal.FundingMethod;
+using FundingMethod = Zenlaria.Shared.Api.Models.CustomerPortal.Offers.FundingMethod;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Services
 {
@@ -340,10 +341,10 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
             // null and every refinance calculation is skipped.
             if (sessionContext.IsAuthenticated)
             {
-                refinanceLoanId = await loanApplicationService.CheckForRefinanceLoan(appId);
+                refinanceLoanId = await loanApplicationService.CheckForRefinanceLoan(appId, CancellationToken.None);
                 if (refinanceLoanId != null)
                 {
-                    refinanceLoanDetails = await offersProvider.GetLoanDetails(refinanceLoanId.Value);
+                    refinanceLoanDetails = await offersProvider.GetLoanDetails(refinanceLoanId.Value, CancellationToken.None);
                     var requiredPayment = await offersProvider.GetRequiredPayment(refinanceLoanDetails.LoanHeaderId, 0);
                     refinancePayment = requiredPayment.PaymentAmountRequiredToRefinance;
                     // The old loan payoff is what is still owed after the payment required to
@@ -390,7 +391,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
         {
             availableLoanModels = new List<AvailableLoanModel>();
 
-            var applicationOffers = await offersProvider.GetApplicationDecision(this.appId.ToString());
+            var applicationOffers = await offersProvider.GetApplicationDecision(this.appId.ToString(), CancellationToken.None);
             // A null or unapproved decision redirects to the decline page. A null decision also
             // leaves offers null, so the method returns right after.
             if (applicationOffers == null || !applicationOffers.IsApproved)
@@ -413,7 +414,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
                 loanModelIds[i] = (int)offers[i].LoanModelId;
             }
 
-            List<LoanAmounts> loanAmounts = await offersProvider.GetLoanAmounts(this.appId.ToString(), loanModelIds);
+            List<LoanAmounts> loanAmounts = await offersProvider.GetLoanAmounts(this.appId.ToString(), loanModelIds, CancellationToken.None);
 
             // Flag for AutoPay prevention.
             var onlyAllowZeroMaturityInstallment = false;
@@ -634,7 +635,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
         /// <returns>A Task.</returns>
         public async Task GetFundingMethods(int selectedLoanModelId, Guid? applicationId = null)
         {
-            var fundingMethodsResponse = await offersProvider.GetAvailableFundingMethods(selectedLoanModelId, applicationId: applicationId);
+            var fundingMethodsResponse = await offersProvider.GetAvailableFundingMethods(selectedLoanModelId, CancellationToken.None, applicationId);
             isAddCardDisabled = !fundingMethodsResponse.CardSupported;
             fundingMethodsList = fundingMethodsResponse.FundingMethods;
             // Cash funding is preferred when available. Otherwise the first method is used, or
@@ -838,7 +839,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
             {
                 // Turning autopay on loads the payment methods and defaults to the first one. The
                 // card-support flag is overwritten by the answer for payment methods.
-                var availablePayments = await offersProvider.GetAvailablePaymentMethods((int)selectedLoanModelId, appId);
+                var availablePayments = await offersProvider.GetAvailablePaymentMethods((int)selectedLoanModelId, appId, 0);
                 isAddCardDisabled = !availablePayments.IsCardPaymentSupported;
                 var availablePaymentMethods = availablePayments.AvailablePaymentMethodList;
                 if (availablePaymentMethods != null && availablePaymentMethods.Count() > 0)

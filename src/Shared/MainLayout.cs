@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Telerik.Blazor.Components;
-using Zenlaria.App.Components.Navigation;
+using Zenlaria.Lms.App.LoanApplication.UI.Components;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Shared
 {

@@ -16,63 +16,63 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection
             // Make, Model and SerialNumber each get their own localized required message.
             RuleFor(data => data.Make)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.Make)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.Make)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.MakeRequired));
 
             RuleFor(data => data.Model)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.Model)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.Model)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.ModelRequired));
 
             RuleFor(data => data.SerialNumber)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.SerialNumber)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.SerialNumber)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.SerialNumberRequired));
 
             RuleFor(data => data.AddressOne)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.AddressOne)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.AddressOne)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.AddressOneRequired));
 
             // AddressTwo is validated like the others, so it becomes mandatory if configured as
             // required.
             RuleFor(data => data.AddressTwo)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.AddressTwo)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.AddressTwo)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.AddressTwoRequired));
 
             RuleFor(data => data.City)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.City)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.City)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.CityRequired));
 
             RuleFor(data => data.Zip)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.Zip)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.Zip)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.ZipRequired));
 
             RuleFor(data => data.County)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.County)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.County)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.CountyRequired));
 
             RuleFor(data => data.State)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.State)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.State)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.StateRequired));
 
             // EstimatedValue is nullable; a value of 0, such as the MapToSection default for
             // missing property, still counts as present if only null is rejected.
             RuleFor(data => data.EstimatedValue)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.EstimatedValue)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.EstimatedValue)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.EstimatedValueRequired));
 
             // Condition is null for missing property, so a required Condition fails until one is
             // chosen.
             RuleFor(data => data.Condition)
                 .HasValueWhenApplicationFieldRequired(
-                    configuration => configuration.Condition)
+                    (PersonalPropertySectionConfiguration configuration) => configuration.Condition)
                 .WithResourceMessage(personalPropertySectionStrings, nameof(PersonalPropertySectionStrings.ConditionRequired));
         }
     }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.Input;
 using Zenlaria.Lms.App.LoanApplication.UI.Core.Validation;

@@ -58,7 +58,7 @@ public partial class AutomaticPayments
 
         if (OffersService.SelectedPaymentMethod is not null && OffersService.SelectedPaymentMethod.PaymentType == PaymentType.ElectronicType)
         {
-            var loanApplication = await LoanApplicationService.Load(OffersService.AppId.Value);
+            var loanApplication = await LoanApplicationService.Load(OffersService.AppId.Value, CancellationToken.None);
             // For this account type, the configured message is replaced by the fixed authorization
             // text when the checkbox changes.
             if (loanApplication.IsOmniaPayAch)

@@ -53,7 +53,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
             fundingMethodsList = OffersService.FundingMethodsList;
             selectedFundingMethod = OffersService.SelectedFundingMethod;
             isAddCardDisabled = OffersService.IsAddCardDisabled;
-            (string supportEmail, string supportPhoneNumber, string supportUrl) support = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value);
+            (string supportEmail, string supportPhoneNumber, string supportUrl) support = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value, CancellationToken.None);
 
             // Both contacts present uses the two-placeholder text; exactly one uses the
             // single-placeholder text with whichever is set; neither falls back to a text with no

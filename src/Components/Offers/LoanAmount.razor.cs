@@ -6,7 +6,6 @@ using System;
 using System.Threading.Tasks;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;
-using Zenlaria.App.Components.Navigation;
 using Zenlaria.Lms.Api.Enumeration;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.Offers.LoanDetails;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
@@ -173,7 +172,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
 
             if (loading)
             {
-                builder.OpenComponent<ZenlariaLoader>(8);
+                builder.OpenComponent<LoadingSpinner>(8);
                 builder.AddComponentParameter(9, "After", (RenderFragment)(loaderBuilder =>
                     loaderBuilder.AddContent(10, OffersStrings["updating_loan_details"].Value)));
                 builder.CloseComponent();

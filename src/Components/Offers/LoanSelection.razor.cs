@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
 using Zenlaria.Lms.App.LoanApplication.UI.Services;
-using Zenlaria.Lms.App.LoanApplication.UI.Validators;
 using Zenlaria.Shared.Api.Models.CustomerPortal.Offers;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers

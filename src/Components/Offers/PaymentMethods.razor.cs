@@ -71,7 +71,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
             // initializes, because Config reads both with .Value.
             await Config();
 
-            (string PhoneNumber, string Email, string WebUrl) supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value);
+            (string PhoneNumber, string Email, string WebUrl) supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value, CancellationToken.None);
 
             // Phone and email together use the two-placeholder template. Either one alone uses the
             // single-placeholder template. With neither present, the text without contact details
@@ -136,7 +136,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
 
             response = await OffersProvider.GetAvailablePaymentMethods(
                 OffersService.SelectedLoanModelId.Value,
-                OffersService.AppId.Value);
+                OffersService.AppId.Value, 0);
 
             isAddCardDisabled = !response.IsCardPaymentSupported;
 

@@ -66,7 +66,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
 
             // AppId.Value throws if the service has no application id yet, so this component
             // assumes one is already set.
-            var supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value);
+            var supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value, CancellationToken.None);
             // Picks the support text by which of the two support values are present. With both
             // present the email format takes both; with only one, that value fills the
             // single-placeholder text; with neither, the no-URL text is used.
@@ -122,10 +122,10 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
         private async Task Config()
         {
             refinanceLoanDetails = OffersService.RefinanceLoanDetails;
-            requiredPayment = await OffersProvider.GetRequiredPayment(refinanceLoanDetails.LoanHeaderId);
+            requiredPayment = await OffersProvider.GetRequiredPayment(refinanceLoanDetails.LoanHeaderId, 0);
             // The editable amount starts at the minimum, which is also the Min of the numeric box.
             paymentAmount = requiredPayment.PaymentAmountRequiredToRefinance;
-            var availablePaymentMethods = await OffersProvider.GetAvailablePaymentMethods(OffersService.SelectedLoanModelId.Value, OffersService.AppId.Value);
+            var availablePaymentMethods = await OffersProvider.GetAvailablePaymentMethods(OffersService.SelectedLoanModelId.Value, OffersService.AppId.Value, 0);
             // Only can make payment with card
             isAddCardDisabled = !availablePaymentMethods.IsCardPaymentSupported;
             // The list from the provider is filtered in place, so only card entries remain in the

@@ -35,7 +35,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Model.Application
         public EmploymentModel Employment { get; set; }
         public CardModel Card { get; set; }
         public DocumentResponsesModel DocumentResponses { get; set; }
-        public List<ApplicationConsentDocumentResponseModel> ApplicationConsentDocs { get; set; }
+        public List<ApplicationConsentDocumentActionsResponseModel> ApplicationConsentDocs { get; set; }
         public ApplicationMiscModel Misc { get; set; }
         public SupplementalInformationModel SupplementalInformation { get; set; }
         public LoanRequestModel LoanRequestInformation { get; set; }

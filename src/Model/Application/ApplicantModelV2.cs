@@ -40,7 +40,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Model.Application
         private EmploymentModel _employment;
         public CardModel _card;
         private DocumentResponsesModel _documentResponses;
-        private List<ApplicationConsentDocumentResponseModel> _applicationConsentDocs;
+        private List<ApplicationConsentDocumentActionsResponseModel> _applicationConsentDocs;
         public ApplicationMiscModel _misc;
         private SupplementalInformationModel _supplementalInformation;
         private LoanRequestModel _loanRequestInformation;
@@ -230,7 +230,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Model.Application
         /// <summary>
         /// Same rule as Addresses: changes inside the list do not mark it as set.
         /// </summary>
-        public List<ApplicationConsentDocumentResponseModel> ApplicationConsentDocs
+        public List<ApplicationConsentDocumentActionsResponseModel> ApplicationConsentDocs
         {
             get => _applicationConsentDocs;
             set

@@ -46,7 +46,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
             {
                 // The feature flag decides which portal base URL both links use. The login and
                 // reset links always point at the same portal.
-                useNewCustomerPortal = await SystemProvider.GetFeatureFlag((int)FeatureFlags.NewCustomerPortal);
+                useNewCustomerPortal = await SystemProvider.GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.NewCustomerPortal);
                 loginLink = useNewCustomerPortal
                     ? SessionContext.RelatedProducts.BlazorCustomerPortalUrl + "/login"
                     : SessionContext.RelatedProducts.CustomerPortalUrl + "/login";
@@ -66,7 +66,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
 
                 // Phone and email are each tested with IsNullOrWhiteSpace, so a value of only
                 // spaces counts as missing.
-                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId);
+                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId, CancellationToken.None);
                 // contact support
                 if (!string.IsNullOrWhiteSpace(config.Phone) && !string.IsNullOrWhiteSpace(config.Email))
                 {

@@ -76,7 +76,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                 // the old portal URL carries ?app={ApplicationId}.
                 if (string.IsNullOrWhiteSpace(TargetURL) || !IsPortalUrl(TargetURL))
                 {
-                    useNewCustomerPortal = await SystemProvider.GetFeatureFlag((int)FeatureFlags.NewCustomerPortal);
+                    useNewCustomerPortal = await SystemProvider.GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.NewCustomerPortal);
                     loginLink = useNewCustomerPortal
                         ? SessionContext.RelatedProducts.BlazorCustomerPortalUrl + "/login"
                         : $"{SessionContext.RelatedProducts.CustomerPortalUrl}/login?app={ApplicationId}";
@@ -102,7 +102,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                     salutation = MiscStrings["Hey"]! + " " + NamePrompt + "!";
                 }
                 
-                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId);
+                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId, CancellationToken.None);
                 // contact support
                 if (!string.IsNullOrWhiteSpace(config.Phone) && !string.IsNullOrWhiteSpace(config.Email))
                 {

@@ -43,7 +43,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
             isLoading = true;
             try
             {
-                useNewCustomerPortal = await SystemProvider.GetFeatureFlag((int)FeatureFlags.NewCustomerPortal);
+                useNewCustomerPortal = await SystemProvider.GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.NewCustomerPortal);
 
                 // Only the old portal registration URL carries the application id. The new portal
                 // search link does not.
@@ -62,7 +62,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                     salutation = MiscStrings["Hey"]! + " " + NamePrompt + "!";
                 }
 
-                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId);
+                var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId, CancellationToken.None);
                 // contact support
                 if (!string.IsNullOrWhiteSpace(config.Phone) && !string.IsNullOrWhiteSpace(config.Email))
                 {

@@ -30,7 +30,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
         
         protected override async Task OnInitializedAsync()
         {
-            CompanySupportConfigs = await CompanyConfigurationProvider.GetCompanySupportConfiguration();
+            CompanySupportConfigs = await CompanyConfigurationProvider.GetCompanySupportConfiguration(CancellationToken.None);
             // Calling ToString() on a string returns the same value. The check skips formatting
             // when the phone is null or empty.
             if(!string.IsNullOrEmpty(CompanySupportConfigs.phone.ToString()))

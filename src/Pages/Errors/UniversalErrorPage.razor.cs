@@ -37,7 +37,7 @@ public class UniversalErrorPage : ComponentBase
         if (ApplicationId != null)
         {
             // Only runs when the route carries an application id.
-            var supportNumberOrURL = await this.CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId.Value);
+            var supportNumberOrURL = await this.CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId.Value, CancellationToken.None);
             this.SupportNumberOrURL = supportNumberOrURL;
         }
 

@@ -108,12 +108,12 @@ public class AddressSectionComponent : ComponentBase
 		}
 		// The customer record is synced before the eligibility check, so the check runs against
 		// the address just saved.
-		await LoanApplicationService.SyncApplicationToCustomer(Application);
+		await LoanApplicationService.SyncApplicationToCustomer(Application, CancellationToken.None);
 		// Eligibility is checked only when no store selection configuration exists. An ineligible
 		// result sets `CancelNavigation`, which keeps the applicant on this step.
 		if (Application.StoreSelectionSection.Configuration == null)
 		{
-			bool flag = await LoanApplicationService.CheckCustomerEligibility(Application);
+			bool flag = await LoanApplicationService.CheckCustomerEligibility(Application, CancellationToken.None);
 			applicationSectionDetails.CancelNavigation = !flag;
 		}
 		// Tracking scripts run even when navigation was cancelled by the eligibility check. The
@@ -180,12 +180,12 @@ public class AddressSectionComponent : ComponentBase
 	{
 		builder.OpenComponent<SectionEditForm<AddressSectionData, AddressSectionConfiguration>>(0);
 		builder.AddComponentParameter(1, "SectionType", ApplicationSectionType.Address);
-		builder.AddComponentParameter(2, "Title", Configuration.Title);
-		builder.AddComponentParameter(3, "Data", Data);
+		builder.AddComponentParameter(2, "SectionTitle", Configuration.Title);
+		builder.AddComponentParameter(3, "SectionData", Data);
 		builder.AddComponentParameter(4, "SectionConfiguration", Configuration);
 		// The edit form reports its busy state back here. All inputs are then disabled while a
 		// save is in progress.
-		builder.AddComponentParameter(5, "BusyChanged", EventCallback.Factory.Create<bool>(this, BusyChanged));
+		builder.AddComponentParameter(5, "IsBusyChanged", EventCallback.Factory.Create<bool>(this, BusyChanged));
 		builder.AddComponentParameter(6, "AfterApplicationUpdate", EventCallback.Factory.Create<ApplicationSectionDetails>(this, OnAfterApplicationUpdate));
 		builder.AddComponentParameter(7, "id", "address-section-form");
 		// The section body is passed as a render fragment, so it is rebuilt inside the edit form

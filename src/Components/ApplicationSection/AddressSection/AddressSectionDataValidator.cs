@@ -15,32 +15,32 @@ public class AddressSectionDataValidator: AbstractValidator<AddressSectionData>
     public AddressSectionDataValidator(IStringLocalizer<AddressSectionStrings> AddressSectionResource)
     {
         RuleFor(data => data.AddressTypeId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.AddressTypeId, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.AddressTypeId, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.AddressTypeRequired));
         
         RuleFor(data => data.Address)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Address, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.Address, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.AddressRequired))
             .MaximumLength(64);
 
         RuleFor(data => data.Address2)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Address2, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.Address2, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.Address2Required))
             .MaximumLength(48);
         
         RuleFor(data => data.City)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.City, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.City, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.CityRequired))
             .MaximumLength(64);
         
         RuleFor(data => data.State)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.State, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.State, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.StateRequired));
         
         // Accepts "12345", "12345-6789" or the letter-digit form "A1B 2C3" with one whitespace
         // between the halves; the required check happens before the pattern.
         RuleFor(data => data.Zip)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Zip, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.Zip, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.ZipRequired))
             .Matches(@"^((\d{5}-\d{4})|(\d{5})|([a-zA-Z]\d[a-zA-Z]\s\d[a-zA-Z]\d))$");
         
@@ -49,7 +49,7 @@ public class AddressSectionDataValidator: AbstractValidator<AddressSectionData>
         WhenUseUsaPhoneFormatIs(true, () =>
         {
             RuleFor(data => data.MortgageLandlordPhone)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.MortgageLandlordPhone, "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.MortgageLandlordPhone, "SectionConfiguration")
                 .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.MortgageLandlordPhoneRequired))
                 .LengthOrEmpty(10)
                 .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.PhoneNumberTenDigits))
@@ -59,14 +59,14 @@ public class AddressSectionDataValidator: AbstractValidator<AddressSectionData>
         WhenUseUsaPhoneFormatIs(false, () =>
         {
             RuleFor(data => data.MortgageLandlordPhone)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.MortgageLandlordPhone, "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.MortgageLandlordPhone, "SectionConfiguration")
                 .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.MortgageLandlordPhoneRequired))
                 .MaximumLength(24)
                 .Only(@"^[0-9-()\s]*$");
         });
 
         RuleFor(data => data.MortgageLandlordName)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.MortgageLandlordName, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.MortgageLandlordName, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.MortgageLandlordNameRequired))
             .MaximumLength(64);
 
@@ -77,7 +77,7 @@ public class AddressSectionDataValidator: AbstractValidator<AddressSectionData>
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.OwnershipRequired));
 
         RuleFor(data => data.MonthlyPayment)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.MonthlyPayment, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.MonthlyPayment, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.MonthlyPaymentRequired));
 
         // Kept separate from the required rule so a negative payment is rejected even when the
@@ -87,17 +87,17 @@ public class AddressSectionDataValidator: AbstractValidator<AddressSectionData>
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.MonthlyPaymentPositive));
 
         RuleFor(data => data.LengthYears)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.LengthYears, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.LengthYears, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.LengthYearsRequired));
 
         RuleFor(data => data.LengthMonths)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.LengthMonths, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((AddressSectionConfiguration configuration) => configuration.LengthMonths, "SectionConfiguration")
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.LengthLivedHereMonthsRequired))
             .InclusiveBetween(0u, 11u)
             .WithResourceMessage(AddressSectionResource, nameof(AddressSectionStrings.LengthLivedHereMonthsBetweenRange));
 
         RuleFor(data => data.SelectedConsentDocumentIds).RequireSelectedDocumentWhenConfigured(
-            configuration => configuration.ConsentDocuments,
+            (AddressSectionConfiguration configuration) => configuration.ConsentDocuments,
             AddressSectionResource,
             nameof(AddressSectionStrings.ConsentsRequired),
             "SectionConfiguration");

@@ -216,7 +216,7 @@ public partial class BankSection
         try
         {
             Data.Name = string.Empty;
-            var result = await BankProvider.GetBankName(Data.RoutingNumber);
+            var result = await BankProvider.GetBankName(Data.RoutingNumber, CancellationToken.None);
 
             if (!string.IsNullOrEmpty(result))
             {
@@ -298,7 +298,7 @@ public partial class BankSection
         if (storeId > 0) return storeId;
 
         // Falls back to server-side resolution when the store selection section has no location.
-        var storeResult = await LoanApplicationProvider.ResolveStore(Application.ApplicationId, 0);
+        var storeResult = await LoanApplicationProvider.ResolveStore(Application.ApplicationId, 0, CancellationToken.None);
         storeId = storeResult.ResolvedStoreLocation;
 
         return storeId;

@@ -45,21 +45,21 @@ public class BankSectionDataValidator : AbstractValidator<BankSectionData>
                        .WithResourceMessage(bankSectionResource, nameof(BankSectionStrings.AccountTypeRequired));
 
                     RuleFor(data => data.Name)
-                       .HasValueWhenApplicationFieldRequired(configuration => configuration.Name)
+                       .HasValueWhenApplicationFieldRequired((BankSectionConfiguration configuration) => configuration.Name)
                        .WithResourceMessage(bankSectionResource, nameof(BankSectionStrings.BankNameRequired));
 
                     RuleFor(data => data.AccountOpenDate)
-                       .HasValueWhenApplicationFieldRequired(configuration => configuration.AccountOpenDate)
+                       .HasValueWhenApplicationFieldRequired((BankSectionConfiguration configuration) => configuration.AccountOpenDate)
                        .WithResourceMessage(bankSectionResource, nameof(BankSectionStrings.AccountOpenDateRequired))
                        .LessThan(DateTime.Now.Date)
                        .WithResourceMessage(bankSectionResource, nameof(BankSectionStrings.AccountOpenDateInPast));
 
                     RuleFor(data => data.CurrentBalance)
-                       .HasValueWhenApplicationFieldRequired(configuration => configuration.CurrentBalance)
+                       .HasValueWhenApplicationFieldRequired((BankSectionConfiguration configuration) => configuration.CurrentBalance)
                        .WithResourceMessage(bankSectionResource, nameof(BankSectionStrings.CurrentBalanceRequired));
                     
                     RuleFor(data => data.SelectedConsentDocumentIds)
-                       .RequireSelectedDocumentWhenConfigured(configuration => configuration.ConsentDocuments,
+                       .RequireSelectedDocumentWhenConfigured((BankSectionConfiguration configuration) => configuration.ConsentDocuments,
                             bankSectionResource, nameof(BankSectionStrings.ConsentsRequired));
                 });
         

@@ -69,7 +69,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Cons
 			// section becomes current, in the event handler below.
 			if (NavigationContext.CurrentSection == ApplicationSectionType.ConsentsDisclosures)
 			{
-				documents = await LoanApplicationProvider.GetConsentDocuments(Application.ApplicationId);
+				documents = await LoanApplicationProvider.GetConsentDocuments(Application.ApplicationId, CancellationToken.None);
 
 				CheckDocumentsComplete();
 				isInitialized = true;
@@ -105,7 +105,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Cons
 			await LoanApplicationService.UpdateV2(NavigationContext.Application, CancellationToken.None, numberOfBorrowers: 1);
 			// The current borrower count is passed before it is incremented, so the consents are
 			// saved against the applicant just completed.
-			await LoanApplicationService.SaveSelectedConsents(NavigationContext.Application, NavigationContext.CurrentSection, (uint)NavigationContext.Application.NumberOfBorrowers);
+			await LoanApplicationService.SaveSelectedConsents(NavigationContext.Application, NavigationContext.CurrentSection, (uint)NavigationContext.Application.NumberOfBorrowers, CancellationToken.None);
             NavigationContext.Application.NumberOfBorrowers++;
 
             // Returns to the general section to collect the next applicant's details.
@@ -126,7 +126,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Cons
 				// The template scripts run before the application is saved and synced, so anything
 				// they change on the application is included.
 				await LoanApplicationService.UpdateV2(NavigationContext.Application, CancellationToken.None, numberOfBorrowers: 1);
-				await LoanApplicationService.SyncApplicationToCustomer(NavigationContext.Application);
+				await LoanApplicationService.SyncApplicationToCustomer(NavigationContext.Application, CancellationToken.None);
 
 				if (SessionContext.BiocatchEnabled)
 				{
@@ -151,7 +151,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Cons
 		{
 			if (ev.NewSectionType == ApplicationSectionType.ConsentsDisclosures)
 			{
-				documents = await LoanApplicationProvider.GetConsentDocuments(Application.ApplicationId);
+				documents = await LoanApplicationProvider.GetConsentDocuments(Application.ApplicationId, CancellationToken.None);
 								
 				CheckDocumentsComplete();
 				isInitialized = true;

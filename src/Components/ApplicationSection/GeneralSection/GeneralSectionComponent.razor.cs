@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using Zenlaria.Lms.App.LoanApplication.UI.Components.Base;
 using Zenlaria.Lms.App.LoanApplication.UI.Components.Input;
 using Zenlaria.Lms.App.LoanApplication.UI.Core;
 using Zenlaria.Lms.App.LoanApplication.UI.Core.Validation;
@@ -184,9 +183,9 @@ public class GeneralSectionComponent : ComponentBase
         CustomerExistActionDetails customerExists = new CustomerExistActionDetails ();
 
         if(Application.NumberOfBorrowers > 1)       // Make sure the Coborrower gets the customer created as well.
-            await LoanApplicationService.Register (Application);
+            await LoanApplicationService.Register (Application, CancellationToken.None);
         else {    // don't make a call if this is a coborrower
-            customerExists = await LoanApplicationService.CheckCustomerExists (Application.ApplicationId);
+            customerExists = await LoanApplicationService.CheckCustomerExists (Application.ApplicationId, CancellationToken.None);
 
             #if DEBUG
             Console.WriteLine ($"GeneralSectionComponent.razor._OnAfterApplicationUpdated: Action to take  => Value: {customerExists.Action.ToString()}");
@@ -222,7 +221,7 @@ public class GeneralSectionComponent : ComponentBase
             if (!customerExists.IsMobileProfileComplete)
             {
                 // Create a new user/customer
-                await LoanApplicationService.Register (Application);
+                await LoanApplicationService.Register (Application, CancellationToken.None);
             }    
         }
 
@@ -283,7 +282,7 @@ public class GeneralSectionComponent : ComponentBase
             return;
         }
 
-        await LoanApplicationService.UpdateV2(Application);
+        await LoanApplicationService.UpdateV2(Application, CancellationToken.None);
         Navigation.OpenPhoneVerification(Application.ApplicationId, Data.PrimaryPhoneNumber, Model.ApplicationStartSection.General);
     }
 
@@ -306,14 +305,14 @@ public class GeneralSectionComponent : ComponentBase
     {
         builder.OpenComponent<SectionEditForm<GeneralSectionData, GeneralSectionConfiguration>>(0);
         builder.AddAttribute(1, "SectionType", Model.ApplicationSectionType.General);
-        builder.AddAttribute(2, "Title", Configuration.Title);
-        builder.AddAttribute(3, "Data", Data);
-        builder.AddAttribute(4, "Configuration", Configuration);
-        builder.AddAttribute(5, "BusyChanged", EventCallback.Factory.Create<bool>(this, BusyChanged));
-        builder.AddAttribute(6, "OnAfterApplicationUpdate", EventCallback.Factory.Create<ApplicationSectionDetails>(this, OnAfterApplicationUpdate));
-        builder.AddAttribute(7, "FormId", "general-section-form");
+        builder.AddAttribute(2, "SectionTitle", Configuration.Title);
+        builder.AddAttribute(3, "SectionData", Data);
+        builder.AddAttribute(4, "SectionConfiguration", Configuration);
+        builder.AddAttribute(5, "IsBusyChanged", EventCallback.Factory.Create<bool>(this, BusyChanged));
+        builder.AddAttribute(6, "AfterApplicationUpdate", EventCallback.Factory.Create<ApplicationSectionDetails>(this, OnAfterApplicationUpdate));
+        builder.AddAttribute(7, "Id", "general-section-form");
         builder.AddAttribute(8, "ValidationContext", ValidationContext);
-        builder.AddAttribute(9, "OnSectionEntered", EventCallback.Factory.Create<ApplicationSectionType>(this, OnSectionEntered));
+        builder.AddAttribute(9, "OnEnterSection", EventCallback.Factory.Create<ApplicationSectionType>(this, OnSectionEntered));
         builder.AddAttribute(10, "ChildContent", (RenderFragment)RenderSectionContent);
         builder.CloseComponent();
     }

@@ -2,7 +2,6 @@ using FluentValidation;
 using Microsoft.Extensions.Localization;
 using Zenlaria.Lms.App.LoanApplication.UI.Core.Validation;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
-using Zenlaria.App.Components.Extensions;
 using Zenlaria.App.Components.Providers;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.GeneralSection;
@@ -26,32 +25,32 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     _profileProvider = profileProvider;
 
     RuleFor(data => data.FirstName)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.FirstName, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.FirstName, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "FirstNameRequired")
               .ValidName()
               .WithResourceMessage(_generalSectionResource, "FirstNameNumbersNotAllowed")
               .MaximumLength(64);
 
     RuleFor(data => data.MiddleName)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.MiddleName, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.MiddleName, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "MiddleNameRequired")
               .ValidName()
               .WithResourceMessage(_generalSectionResource, "MiddleNameNumbersNotAllowed")
               .MaximumLength(32);
 
     RuleFor(data => data.LastName)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.LastName, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.LastName, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "LastNameRequired")
               .ValidName()
               .WithResourceMessage(_generalSectionResource, "LastNameNumbersNotAllowed")
               .MaximumLength(32);
 
     RuleFor(data => data.Suffix)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.Suffix, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.Suffix, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "SuffixRequired");
 
     RuleFor(data => data.EmailAddress)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.EmailAddress, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.EmailAddress, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "EmailRequired")
            .MaximumLength(48);
 
@@ -65,7 +64,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     });
 
     RuleFor(data => data.PrimaryPhoneTypeId)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.PrimaryPhoneTypeId, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.PrimaryPhoneTypeId, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "PhoneTypeRequired");
 
     // The two phone blocks are mutually exclusive on UseUsaPhoneFormat, so exactly one runs for a
@@ -73,7 +72,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     WhenUseUsaPhoneFormatIs(true, () =>
     {
       RuleFor(data => data.PrimaryPhoneNumber)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.PrimaryPhoneNumber, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.PrimaryPhoneNumber, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "PhoneNumberRequired")
            .LengthOrEmpty(10)
            .WithResourceMessage(_generalSectionResource, "PhoneNumberTenDigits")
@@ -85,7 +84,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
       // The other form allows up to 24 characters of digits, hyphens, parentheses and whitespace.
       // The pattern also accepts an empty string, leaving emptiness to the required rule.
       RuleFor(data => data.PrimaryPhoneNumber)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.PrimaryPhoneNumber, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.PrimaryPhoneNumber, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "PhoneNumberRequired")
            .MaximumLength(24)
            .Only("^[0-9-()\\s]*$");
@@ -97,7 +96,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     // before it. An empty SSN therefore skips the length and digit checks, but the last-four
     // comparison still runs and fails against a non-empty SsnLast4.
     RuleFor(data => data.SSN)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.SSN, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.SSN, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "SSNRequired")
            .Length(9)
            .WithResourceMessage(_generalSectionResource, "MustHave9Digits", "SSN/ITIN")
@@ -111,7 +110,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     // Equal is skipped when SSN is empty. The last-four check here tests the confirmation value
     // itself, so a wrong confirmation can also report SSNLast4Verify.
     RuleFor(data => data.ConfirmSSN)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.ConfirmSSN, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.ConfirmSSN, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "ConfirmSSNRequired")
            .Equal(data => data.SSN)
            .WithResourceMessage(_generalSectionResource, "SSNMustMatch")
@@ -120,18 +119,18 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
            .WithResourceMessage(_generalSectionResource, "SSNLast4Verify");
 
     RuleFor(data => data.HeardAboutId)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.HeardAboutId, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.HeardAboutId, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "HeardAboutRequired");
 
     RuleFor(data => data.IsMilitary)
-           .HasValueWhenApplicationFieldRequired((configuration) => configuration.IsMilitary, "SectionConfiguration")
+           .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.IsMilitary, "SectionConfiguration")
            .WithResourceMessage(_generalSectionResource, "MilitaryStatusRequired");
 
     // DateTime.Now.Date is read once, when this validator is built, so the "past" cutoff stays
     // fixed for the life of the instance. The lower bound is exclusive, and it reuses the required
     // message.
     RuleFor(data => data.BirthDate)
-              .HasValueWhenApplicationFieldRequired((configuration) => configuration.BirthDate, "SectionConfiguration")
+              .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.BirthDate, "SectionConfiguration")
               .WithResourceMessage(_generalSectionResource, "BirthDateRequired")
               .LessThan(DateTime.Now.Date)
               .WithResourceMessage(_generalSectionResource, "BirthDateIsPast")
@@ -140,7 +139,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
 
     RuleFor(data => data.SelectedConsentDocumentIds)
         .RequireSelectedDocumentWhenConfigured(
-            configuration => configuration.ConsentDocuments,
+            (GeneralSectionConfiguration configuration) => configuration.ConsentDocuments,
             _generalSectionResource,
             "ConsentsRequired",
             "SectionConfiguration");
@@ -148,7 +147,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
     WhenAllowUserCreation(() =>
     {
       RuleFor(data => data.Username)
-          .HasValueWhenApplicationFieldRequired((configuration) => configuration.Username, "SectionConfiguration")
+          .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.Username, "SectionConfiguration")
           .WithResourceMessage(_generalSectionResource, "UserNameRequired");
 
       // The When applies to both validators here, so blank usernames skip the availability lookup
@@ -161,7 +160,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
         .When(data => !string.IsNullOrWhiteSpace(data.Username), ApplyConditionTo.AllValidators);
 
       RuleFor(data => data.Password)
-            .HasValueWhenApplicationFieldRequired((configuration) => configuration.Password, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.Password, "SectionConfiguration")
             .WithResourceMessage(_generalSectionResource, "PasswordRequired");
 
       WhenPasswordRequireDigit(true, () =>
@@ -190,7 +189,7 @@ public class GeneralSectionDataValidator : AbstractValidator<GeneralSectionData>
       });
 
       RuleFor(data => data.ConfirmPassword)
-            .HasValueWhenApplicationFieldRequired((configuration) => configuration.ConfirmPassword, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((GeneralSectionConfiguration configuration) => configuration.ConfirmPassword, "SectionConfiguration")
             .WithResourceMessage(_generalSectionResource, "ConfirmPasswordRequired")
             .Equal(data => data.Password)
             .WithResourceMessage(_generalSectionResource, "ConfirmPasswordMatch");

@@ -2,7 +2,7 @@ using Zenlaria.Lms.App.LoanApplication.UI.Core;
 using Zenlaria.Lms.App.LoanApplication.UI.Model;
 using Zenlaria.Lms.App.LoanApplication.UI.Model.Application;
 using Zenlaria.Lms.App.LoanApplication.UI.Providers;
-using static Zenlaria.Lms.Api.Enumeration;
+using Zenlaria.Lms.Api.Enumeration;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.GeneralSection
 {

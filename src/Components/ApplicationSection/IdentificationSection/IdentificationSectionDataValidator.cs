@@ -15,31 +15,31 @@ public class IdentificationSectionDataValidator : AbstractValidator<Identificati
     public IdentificationSectionDataValidator(IStringLocalizer<IdentificationSectionStrings> IdentificationSectionStrings)
     {
         RuleFor(data => data.IdentificationTypeId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.IdentificationTypeId)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.IdentificationTypeIdRequired));
+            .HasValueWhenApplicationFieldRequired((IdentificationSectionConfiguration configuration) => configuration.IdentificationTypeId)
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.IdentificationTypeIdRequired));
         RuleFor(data => data.Number)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Number)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.NumberRequired));
+            .HasValueWhenApplicationFieldRequired((IdentificationSectionConfiguration configuration) => configuration.Number)
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.NumberRequired));
         RuleFor(data => data.IssuedDate)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.IssuedDate)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.IssuedDateRequired))
+            .HasValueWhenApplicationFieldRequired((IdentificationSectionConfiguration configuration) => configuration.IssuedDate)
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.IssuedDateRequired))
             .LessThan(DateTime.Now.AddDays(1))
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.IssuedDateInPast));
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.IssuedDateInPast));
         RuleFor(data => data.ExpirationDate)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.ExpirationDate)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.ExpirationDateRequired))
+            .HasValueWhenApplicationFieldRequired((IdentificationSectionConfiguration configuration) => configuration.ExpirationDate)
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.ExpirationDateRequired))
             .GreaterThan(data => data.IssuedDate)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.ExpirationLaterThanIssuedDate));
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.ExpirationLaterThanIssuedDate));
         RuleFor(data => data.IdStateAbbreviation)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.IdState)
-            .WithResourceMessage(IdentificationSectionStrings, nameof(IdentificationSectionStrings.IdStateAbbreviationRequired));
+            .HasValueWhenApplicationFieldRequired((IdentificationSectionConfiguration configuration) => configuration.IdState)
+            .WithResourceMessage(IdentificationSectionStrings, nameof(Resources.IdentificationSectionStrings.IdStateAbbreviationRequired));
         // Consent documents are checked against the section configuration, which is named
         // "SectionConfiguration" for this rule.
         RuleFor(data => data.SelectedConsentDocumentIds)
             .RequireSelectedDocumentWhenConfigured(
-                configuration => configuration.ConsentDocuments,
+                (IdentificationSectionConfiguration configuration) => configuration.ConsentDocuments,
                 IdentificationSectionStrings, 
-                nameof(IdentificationSectionStrings.ConsentsRequired),
+                nameof(Resources.IdentificationSectionStrings.ConsentsRequired),
                 "SectionConfiguration");
     }
 }

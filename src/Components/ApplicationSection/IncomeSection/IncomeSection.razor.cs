@@ -2,11 +2,9 @@ using FluentValidation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
-using Zenlaria.Lms.App.LoanApplication.UI.Components.Common;
 using Zenlaria.Lms.App.LoanApplication.UI.Core;
 using Zenlaria.Lms.App.LoanApplication.UI.Model;
 using Zenlaria.Lms.App.LoanApplication.UI.Resources;
-using Zenlaria.Lms.App.LoanApplication.UI.Validators;
 
 namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.IncomeSection;
 
@@ -93,7 +91,7 @@ public partial class IncomeSection
     /// </summary>
     private async Task OnAfterApplicationUpdate()
     {
-        await LoanApplicationService.SyncApplicationToCustomer(Application);
+        await LoanApplicationService.SyncApplicationToCustomer(Application, CancellationToken.None);
 
         await TemplateScriptsHelper.RunScripts(
             NavigationContext.IsOnLastSection,

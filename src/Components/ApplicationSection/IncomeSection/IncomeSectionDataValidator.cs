@@ -29,11 +29,11 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             _incomeSectionResource = incomeSectionResource;
 
             RuleFor(data => data.IncomeType)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.IncomeType, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.IncomeType, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "IncomeTypeRequired");
 
             RuleFor(data => data.EmployerName)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.EmployerName, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.EmployerName, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "EmployerNameRequired");
 
             // The USA format needs exactly 10 digits, with empty allowed when the field is not
@@ -41,7 +41,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             WhenUseUsaPhoneFormatIs(true, () =>
             {
                 RuleFor(data => data.EmployerPhone)
-                    .HasValueWhenApplicationFieldRequired(configuration => configuration.EmployerPhone, key: "SectionConfiguration")
+                    .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.EmployerPhone, "SectionConfiguration")
                     .WithResourceMessage(_incomeSectionResource, "EmployerPhoneRequired")
                     .LengthOrEmpty(10)
                     .WithResourceMessage(_incomeSectionResource, "PhoneNumberTenDigits")
@@ -53,7 +53,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             WhenUseUsaPhoneFormatIs(false, () =>
             {
                 RuleFor(data => data.EmployerPhone)
-                    .HasValueWhenApplicationFieldRequired(configuration => configuration.EmployerPhone, key: "SectionConfiguration")
+                    .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.EmployerPhone, "SectionConfiguration")
                     .WithResourceMessage(_incomeSectionResource, "EmployerPhoneRequired")
                     .MaximumLength(24)
                     .Only("^[0-9-()\\s]*$");
@@ -62,7 +62,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             // Amounts must be above 0 and at most 9999999.99. The same limits apply to net pay and
             // other income.
             RuleFor(data => data.PayAmount)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.PayAmount, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.PayAmount, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "GrossPayRequired")
                 .GreaterThan(0).WithResourceMessage(_incomeSectionResource, "GrossPayIsPositive")
                 .LessThanOrEqualTo(9999999.99m).WithResourceMessage(_incomeSectionResource, "GrossPayTooHigh");
@@ -78,7 +78,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
                 () =>
                 {
                     RuleFor(data => data.NetPayAmount)
-                        .HasValueWhenApplicationFieldRequired(configuration => configuration.NetPayAmount, key: "SectionConfiguration")
+                        .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.NetPayAmount, "SectionConfiguration")
                         .WithResourceMessage(_incomeSectionResource, "NetPayRequired")
                         .GreaterThan(0).WithResourceMessage(_incomeSectionResource, "NetPayIsPositive")
                         .LessThanOrEqualTo(9999999.99m).WithResourceMessage(_incomeSectionResource, "NetPayTooHigh");
@@ -87,27 +87,27 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             // DateTime.Now.Date is read when the rule is built, so "today" is fixed for the life
             // of this validator. A start date must be strictly before that day.
             RuleFor(data => data.StartDate)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.StartDate, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.StartDate, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "EmploymentStartDateRequired")
                 .LessThan(DateTime.Now.Date).WithResourceMessage(_incomeSectionResource, "EmploymentStartDateInPast");
 
             RuleFor(data => data.Frequency)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "PayFrequencyRequired");
 
 
             // A last pay date may equal today, unlike the start date.
             RuleFor(data => data.LastPayDate)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.LastPayDate, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.LastPayDate, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "LastPayDateRequired")
                 .LessThanOrEqualTo(DateTime.Now.Date).WithResourceMessage(_incomeSectionResource, "LastPayDateInPast");
 
             RuleFor(data => data.OtherSourceType)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.OtherIncomeSource, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.OtherIncomeSource, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "OtherIncomeSourceRequired");
 
             RuleFor(data => data.OtherSourceAmount)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.OtherIncomeAmount, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.OtherIncomeAmount, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "OtherIncomeAmountRequired")
                 .GreaterThan(0).WithResourceMessage(_incomeSectionResource, "OtherIncomeAmountPositive")
                 .LessThanOrEqualTo(9999999.99m).WithResourceMessage(_incomeSectionResource, "OtherIncomeAmountTooHigh");
@@ -115,11 +115,11 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             // This checks the selected consent documents against the documents the configuration
             // asks for.
             RuleFor(data => data.SelectedConsentDocumentIds)
-                .RequireSelectedDocumentWhenConfigured(configuration => configuration.ConsentDocuments, _incomeSectionResource, "ConsentsRequired", "SectionConfiguration");
+                .RequireSelectedDocumentWhenConfigured((IncomeSectionConfiguration configuration) => configuration.ConsentDocuments, _incomeSectionResource, "ConsentsRequired", "SectionConfiguration");
 
             //Pay Method
             RuleFor(data => data.PayrollMethod)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.PayrollMethod, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.PayrollMethod, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "PayMethodRequired");
 
             #region when BIWEEKLY or WEEKLY
@@ -128,7 +128,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             When(data => data.Frequency == PayFrequency.Weekly || data.Frequency == PayFrequency.BiWeekly, () =>
             {
                 RuleFor(data => data.DayOfWeek)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "DayOfWeekRequired");
 
                 When(
@@ -154,7 +154,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
                 // week. The schedule fields that are required depend on which one is chosen.
                 When(data => data.SameDaySameWeek == MonthlyPayFrequencyType.SameDay, () =>
                 {
-                    RuleFor(data => data.DayOfMonth1).HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                    RuleFor(data => data.DayOfMonth1).HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                        .WithResourceMessage(_incomeSectionResource, "DayOfMonthRequired");
 
                     When(
@@ -172,11 +172,11 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
                 When(data => data.SameDaySameWeek == MonthlyPayFrequencyType.SameWeek, () =>
                 {
                     RuleFor(data => data.DayOfWeek)
-                    .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                    .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                     .WithResourceMessage(_incomeSectionResource, "DayOfWeekRequired");
 
                     RuleFor(data => data.WeekOfMonth)
-                    .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                    .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                     .WithResourceMessage(_incomeSectionResource, "WeekOfMonthRequired");
 
                     When(
@@ -198,10 +198,10 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             When(data => data.Frequency == PayFrequency.SemiMonthly, () =>
             {
                 RuleFor(data => data.DayOfMonth1)
-                    .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                    .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                     .WithResourceMessage(_incomeSectionResource, "DayOfMonth1Required");
                 RuleFor(data => data.DayOfMonth2)
-                  .HasValueWhenApplicationFieldRequired(configuration => configuration.Frequency, key: "SectionConfiguration")
+                  .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.Frequency, "SectionConfiguration")
                   .WithResourceMessage(_incomeSectionResource, "DayOfMonth2Required");
 
                 When(

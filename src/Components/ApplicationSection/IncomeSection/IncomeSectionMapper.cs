@@ -89,6 +89,53 @@ public class IncomeSectionMapper
 	}
 
 	/// <summary>
+	/// Map income section data back onto the application, the reverse of MapToSection: a day of 99
+	/// sets the matching last-day flag. With more than one borrower it writes the first co-borrower.
+	/// </summary>
+	/// <param name="application">Application.</param>
+	/// <param name="data">Section data.</param>
+	/// <param name="numberOfBorrowers">Number of borrowers.</param>
+	public void MapToApplication(ApplicationModel application, IncomeSectionData data, int numberOfBorrowers = 1)
+	{
+		var employment = new EmploymentModel
+		{
+			LocalId = data.LocalId,
+			EmployerName = data.EmployerName,
+			ContactPhoneNumber = data.EmployerPhone,
+			DateEmployed = data.StartDate,
+		};
+
+		var income = new IncomeModel
+		{
+			SourceType = data.IncomeType,
+			AfterTaxAmount = data.PayAmount,
+			NetPayAmount = data.NetPayAmount,
+			Frequency = data.Frequency,
+			SameDaySameWeek = data.SameDaySameWeek,
+			WeekOfMonth = data.WeekOfMonth,
+			DayOfWeek = data.DayOfWeek,
+			DayOfMonth1 = data.DayOfMonth1,
+			DayOfMonth2 = data.DayOfMonth2,
+			IsMonthlyLastDay = data.DayOfMonth1 == IncomeSectionConstants.LastDayNumber,
+			IsDayOfMonth2Lastday = data.DayOfMonth2 == IncomeSectionConstants.LastDayNumber,
+			LastPayDate = data.LastPayDate,
+			IsDirectDeposit = data.PayrollMethod.HasValue ? data.PayrollMethod == PayrollMethod.DirectDeposit : null,
+			OtherSourceId = data.OtherSourceType,
+			OtherAmount = data.OtherSourceAmount,
+		};
+
+		if (numberOfBorrowers > 1)
+		{
+			application.Coborrowers[0].Employment = employment;
+			application.Coborrowers[0].Income = income;
+			return;
+		}
+
+		application.Employment = employment;
+		application.Income = income;
+	}
+
+	/// <summary>
 	/// Map income section data from application details.
 	/// </summary>
 	/// <param name="application">Application.</param>
@@ -132,7 +179,7 @@ public class IncomeSectionMapper
 		// If IsDirectDeposit is null, PayrollMethod stays unset instead of defaulting to Check.
 		if (application.Income?.IsDirectDeposit is not null)
 		{
-			data.PayrollMethod = application.Income.IsDirectDeposit.Value ? PayrollMethod.Direct : PayrollMethod.Check;
+			data.PayrollMethod = application.Income.IsDirectDeposit.Value ? PayrollMethod.DirectDeposit : PayrollMethod.Check;
 		}
 
 		return data;

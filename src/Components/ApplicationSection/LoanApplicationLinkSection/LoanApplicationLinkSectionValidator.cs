@@ -11,7 +11,7 @@ public class LoanApplicationLinkSectionValidator : AbstractValidator<LoanApplica
         // Null fails only when the field is configured as required; an answer of No is a value and
         // passes.
         RuleFor(data => data.LoanApplicationLink)
-			.HasValueWhenApplicationFieldRequired(configuration => configuration.LoanApplicationLink, "SectionConfiguration")
+			.HasValueWhenApplicationFieldRequired((LoanApplicationLinkSectionConfiguration configuration) => configuration.LoanApplicationLink, "SectionConfiguration")
 			.WithResourceMessage(loanApplicationSectionStrings, nameof(LoanApplicationLinkSectionStrings.LoanAppLinkRequired));
     }
 }

@@ -13,16 +13,16 @@ public class LoanRequestSectionValidator : AbstractValidator<LoanRequestSectionD
     {
 		// Null passes unless the purpose field is configured as required.
 		RuleFor(data => data.PurposeOfLoanId)
-			.HasValueWhenApplicationFieldRequired(configuration => configuration.PurposeOfLoan, "SectionConfiguration")
+			.HasValueWhenApplicationFieldRequired((LoanRequestSectionConfiguration configuration) => configuration.PurposeOfLoan, "SectionConfiguration")
 			.WithResourceMessage(loanRequestSectionStrings, nameof(LoanRequestSectionStrings.PurposeOfLoanRequired));
 
        RuleFor(data => data.AmountRequested)
-			.HasValueWhenApplicationFieldRequired(configuration => configuration.AmountRequested, "SectionConfiguration")
+			.HasValueWhenApplicationFieldRequired((LoanRequestSectionConfiguration configuration) => configuration.AmountRequested, "SectionConfiguration")
 			.WithResourceMessage(loanRequestSectionStrings, nameof(LoanRequestSectionStrings.AmountDesiredRequired));
 
 		// Requires at least one selected consent only when consent documents are configured.
 		RuleFor(data => data.SelectedConsentDocumentIds)
-		.RequireSelectedDocumentWhenConfigured( configuration => configuration.ConsentDocuments, loanRequestSectionStrings, nameof(LoanRequestSectionStrings.ConsentsRequired), "SectionConfiguration");
+		.RequireSelectedDocumentWhenConfigured( (LoanRequestSectionConfiguration configuration) => configuration.ConsentDocuments, loanRequestSectionStrings, nameof(LoanRequestSectionStrings.ConsentsRequired), "SectionConfiguration");
 
     }
 }

@@ -150,7 +150,7 @@ public partial class PreQualSectionComponent : ComponentBase
             return;
         }
 
-        CustomerExistActionDetails existsAction = await LoanApplicationService.CheckCustomerExists(Application.ApplicationId);
+        CustomerExistActionDetails existsAction = await LoanApplicationService.CheckCustomerExists(Application.ApplicationId, CancellationToken.None);
         switch (existsAction.Action)
         {
             case CustomerExistsAction.PromptLogin:
@@ -163,11 +163,11 @@ public partial class PreQualSectionComponent : ComponentBase
                 Navigation.OpenCustomerExistsGeneralPrompt(Application.ApplicationId, Data.FirstName);
                 return;
             default:
-                await LoanApplicationService.UpdateV2(Application);
+                await LoanApplicationService.UpdateV2(Application, CancellationToken.None);
 
                 if (!existsAction.IsMobileProfileComplete)
                 {
-                    await LoanApplicationService.Register(Application);
+                    await LoanApplicationService.Register(Application, CancellationToken.None);
                 }
 
                 Configuration.AllowUserCreation = false;
@@ -177,7 +177,7 @@ public partial class PreQualSectionComponent : ComponentBase
                     NavigationContext.GetSectionIndex(ApplicationSectionType.PreQualification),
                     NavigationContext.Application
                 );
-                await LoanApplicationService.SaveSelectedConsents(Application, ApplicationSectionType.PreQualification);
+                await LoanApplicationService.SaveSelectedConsents(Application, ApplicationSectionType.PreQualification, (uint)Application.NumberOfBorrowers, CancellationToken.None);
 
                 break;
         }
@@ -249,7 +249,7 @@ public partial class PreQualSectionComponent : ComponentBase
         {
             // The application is saved before navigating to phone verification, so the values
             // entered so far are kept.
-            await LoanApplicationService.UpdateV2(Application);
+            await LoanApplicationService.UpdateV2(Application, CancellationToken.None);
 
             Console.WriteLine($"PreQualSectionComponent.BeginTextVerification : Start Section {ApplicationStartSection.PreQualification}");
             Navigation.OpenPhoneVerification(Application.ApplicationId, Data.PrimaryPhoneNumber, ApplicationStartSection.PreQualification);

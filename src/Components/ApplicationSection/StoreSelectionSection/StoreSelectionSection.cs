@@ -46,7 +46,7 @@ public partial class StoreSelectionSection
 
     private async Task GetResolvedStore()
     {
-        var resolvedStore = await LoanApplicationProvider.ResolveStore(Application.ApplicationId);
+        var resolvedStore = await LoanApplicationProvider.ResolveStore(Application.ApplicationId, 0, CancellationToken.None);
 
         // A resolved location of 0 means no store was resolved, so the state is guessed from the
         // applicant's address state abbreviation; it stays null when no store lists that state or
@@ -96,14 +96,14 @@ public partial class StoreSelectionSection
         {
             // If we just updated the store selection, use that store for the resolved store
             await LoanApplicationProvider.ResolveStore(Application.ApplicationId,
-                Data.LocationStoreId.GetValueOrDefault());
+                Data.LocationStoreId.GetValueOrDefault(), CancellationToken.None);
         }
         else
         {
             await GetResolvedStore();
         }
 
-        bool canContinue = await LoanApplicationService.CheckCustomerEligibility(Application);
+        bool canContinue = await LoanApplicationService.CheckCustomerEligibility(Application, CancellationToken.None);
         // Navigation is cancelled when the applicant fails the eligibility check.
         applicationSectionDetails.CancelNavigation = !canContinue;
 

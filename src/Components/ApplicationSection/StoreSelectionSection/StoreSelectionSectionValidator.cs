@@ -16,11 +16,11 @@ public class StoreSelectionSectionValidator : AbstractValidator<StoreSelectionSe
     public StoreSelectionSectionValidator(IStringLocalizer<StoreSelectionSectionStrings> storeSelectionSectionStrings)
     {
         RuleFor(data => data.LocationStateId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.LocationState)
+            .HasValueWhenApplicationFieldRequired((StoreSelectionSectionConfiguration configuration) => configuration.LocationState)
             .WithResourceMessage(storeSelectionSectionStrings, nameof(StoreSelectionSectionStrings.LocationStateRequired));
 
         RuleFor(data => data.LocationStoreId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.LocationStore)
+            .HasValueWhenApplicationFieldRequired((StoreSelectionSectionConfiguration configuration) => configuration.LocationStore)
             .WithResourceMessage(storeSelectionSectionStrings, nameof(StoreSelectionSectionStrings.LocationStoreRequired));
     }
 }

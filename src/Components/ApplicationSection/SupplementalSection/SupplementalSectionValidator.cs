@@ -22,40 +22,40 @@ public class SupplementalSectionValidator : AbstractValidator<SupplementalSectio
     {
         // Marital Status
         RuleFor(data => data.MaritalStatus)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.MaritalStatus)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.MaritalStatus)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.MaritalStatusRequired));
 
         // Number of Dependents
         RuleFor(data => data.NumberOfDependents)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.NumberOfDependents)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.NumberOfDependents)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.NumOfDependentsRequired));
             
         // Mode of Transportation
         RuleFor(data => data.ModeOfTransportationId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.ModeOfTransportation)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.ModeOfTransportation)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.ModeOfTransportationRequired));
         
         // Total Monthly Expenses
         RuleFor(data => data.TotalMonthlyExpensesExcludingRentAndMortgage)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TotalMonthlyExpensesExcludingRentAndMortgage)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.TotalMonthlyExpensesExcludingRentAndMortgage)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.TotalMonthlyExpensesExcludingRentAndMortgageRequired))
             .GreaterThanOrEqualTo(0)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.TotalMonthlyExpensesExcludingRentAndMortgageGreaterThanZero));
         
         // Payday Loan in Last Six Months
         RuleFor(data => data.PaydayLoanInLastSixMonths)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.PaydayLoanInLastSixMonths)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.PaydayLoanInLastSixMonths)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.PaydayInLastSixMonthsRequired));
             
         // Time In The Country
         RuleFor(data => data.TimeInTheCountryId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TimeInTheCountry)
+            .HasValueWhenApplicationFieldRequired((SupplementalSectionConfiguration configuration) => configuration.TimeInTheCountry)
             .WithResourceMessage(supplementalSectionStrings, nameof(SupplementalSectionStrings.TimeInTheUsRequired));
         
         // Consents
         RuleFor(data => data.SelectedConsentDocumentIds)
             .RequireSelectedDocumentWhenConfigured(
-                configuration => configuration.ConsentDocuments,
+                (SupplementalSectionConfiguration configuration) => configuration.ConsentDocuments,
                 supplementalSectionStrings, nameof(SupplementalSectionStrings.ConsentsRequired));
     }
 }

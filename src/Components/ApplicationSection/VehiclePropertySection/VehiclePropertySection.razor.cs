@@ -362,7 +362,7 @@ public partial class VehiclePropertySection
 
         // If we did not get the value from the store selection section, we should check to see if the store is already in the app.
         // If not, we should resolve it based on the logged in user.
-        ResolvedStoreResult resolvedStore = await this.LoanApplicationProvider.ResolveStore(this.Application.ApplicationId, storeId);
+        ResolvedStoreResult resolvedStore = await this.LoanApplicationProvider.ResolveStore(this.Application.ApplicationId, storeId, CancellationToken.None);
         this.storeId = resolvedStore.ResolvedStoreLocation;
 
         return storeId;

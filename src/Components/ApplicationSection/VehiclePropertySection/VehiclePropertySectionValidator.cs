@@ -22,19 +22,19 @@ public class VehiclePropertySectionValidator : AbstractValidator<VehicleProperty
         When(data => data.SecureLoanWithVehicle.GetValueOrDefault(), () =>
         {
             RuleFor(data => data.SecureLoanWithVehicle)
-                .HasValueWhenApplicationFieldRequired(configuration => configuration.SecureLoanWithVehicle, "SectionConfiguration")
+                .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.SecureLoanWithVehicle, "SectionConfiguration")
                 .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertySecureLoanWithVehicleRequired");
         });
 
         // Length(17) has no WithResourceMessage after it, so a wrong-length VIN shows
         // FluentValidation's default message rather than a localized one.
         RuleFor(data => data.Vin)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Vin, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Vin, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyVinRequired")
             .Length(17);
 
         RuleFor(data => data.Year)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Year, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Year, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyYearRequired");
 
         // Format checks run only when a year has been entered, so a blank optional year passes.
@@ -49,55 +49,55 @@ public class VehiclePropertySectionValidator : AbstractValidator<VehicleProperty
         });
 
         RuleFor(data => data.Make)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Make, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Make, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyMakeRequired");
 
         RuleFor(data => data.Model)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Model, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Model, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyModelRequired");
 
         // The When condition covers the required check. Mileage is demanded only when Exempt is
         // null or false, never when it is true.
         RuleFor(data => data.Mileage)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Mileage, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Mileage, "SectionConfiguration")
             .When(data => !data.Exempt.HasValue || (data.Exempt.HasValue && data.Exempt.Value == false))
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyMileageRequired");
 
         RuleFor(data => data.AmountOwed)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.AmountOwed, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.AmountOwed, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyAmountOwedRequired");
 
         RuleFor(data => data.InsuranceCoverageType)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.InsuranceCoverage, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.InsuranceCoverage, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyInsuranceCoverageRequired");
 
         RuleFor(data => data.TagStateId)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TagStateId, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.TagStateId, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyTagStateRequired");
 
         RuleFor(data => data.Color)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.Color, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.Color, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyColorRequired");
 
         // Consent selection is checked against the configured consent documents. The message key
         // is passed in directly rather than through WithResourceMessage.
         RuleFor(data => data.SelectedConsentDocumentIds)
-            .RequireSelectedDocumentWhenConfigured(configuration => configuration.ConsentDocuments, vehiclePropertyStrings, "VehiclePropertyConsentsRequired", "SectionConfiguration");
+            .RequireSelectedDocumentWhenConfigured((VehiclePropertySectionConfiguration configuration) => configuration.ConsentDocuments, vehiclePropertyStrings, "VehiclePropertyConsentsRequired", "SectionConfiguration");
 
         RuleFor(data => data.VehicleType)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.VehicleType, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.VehicleType, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyTypeRequired");
 
         RuleFor(data => data.TitleNumber)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TitleNumber, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.TitleNumber, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyTitleNumberRequired");
 
         RuleFor(data => data.TagNumber)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TagNumber, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.TagNumber, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyTagNumberRequired");
 
         RuleFor(data => data.TagCounty)
-            .HasValueWhenApplicationFieldRequired(configuration => configuration.TagCounty, "SectionConfiguration")
+            .HasValueWhenApplicationFieldRequired((VehiclePropertySectionConfiguration configuration) => configuration.TagCounty, "SectionConfiguration")
             .WithResourceMessage(vehiclePropertyStrings, "VehiclePropertyTagCountryRequired");
     }
 }

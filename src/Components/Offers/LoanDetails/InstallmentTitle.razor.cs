@@ -22,7 +22,7 @@ public partial class InstallmentTitle : IDisposable
 
     #region Properties
     bool display;
-    Shared.Api.Models.CustomerPortal.Offers.LoanValues loanValues = null!;
+    Zenlaria.Shared.Api.Models.CustomerPortal.Offers.LoanValues loanValues = null!;
     string payFrequency = string.Empty;
     private (string supportNumber, string? friendlyName, string? displayLoginURLOption) supportNumberOrUrl = (string.Empty, string.Empty, string.Empty);
     private string ContactSupport = string.Empty;
@@ -43,7 +43,7 @@ public partial class InstallmentTitle : IDisposable
         Config();
 
         // The null-forgiving cast throws if AppId has no value.
-        var supportConfiguration = await CompanyConfigurationProvider.GetCompanySupportConfiguration((uint)OffersService.AppId!);
+        var supportConfiguration = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value, CancellationToken.None);
         // With both support values present, the email text is used. With only one, the generic
         // text takes that one. With neither, the text without a link is used.
         if (!string.IsNullOrWhiteSpace(supportConfiguration.Item1) && !string.IsNullOrWhiteSpace(supportConfiguration.Item2))

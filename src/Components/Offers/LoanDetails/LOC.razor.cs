@@ -80,7 +80,7 @@ public partial class LOC : ComponentBase, IDisposable
         Configure();
         // The support text picks a format by which of phone and URL are non-blank; with neither,
         // the no-URL message is used. The email part of the tuple is not read here.
-        supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value);
+        supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value, CancellationToken.None);
         if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
         {
             ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportUrl);
@@ -180,7 +180,7 @@ public partial class LOC : ComponentBase, IDisposable
     {
         var systemRules = new List<Rule> { Rule.SetLOC_Draw_To_Loan_Amount_or_Minimum_Draw_Amount_1408 };
         uint resolvedStoreLocation = (await LoanApplicationProvider.ResolveStore(
-            OffersService.AppId!.Value)).ResolvedStoreLocation;
+            OffersService.AppId!.Value, 0, CancellationToken.None)).ResolvedStoreLocation;
         // The rule is resolved per store location and loan model; when missing, the draw defaults
         // to the minimum.
         var rules = await SystemProvider.GetRuleValues(systemRules, resolvedStoreLocation, (uint)OffersService.SelectedLoanModelId!.Value);

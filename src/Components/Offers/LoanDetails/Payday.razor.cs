@@ -61,7 +61,7 @@ public partial class Payday : ComponentBase, IDisposable
         // display becomes true.
         Configure();
 
-        supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value);
+        supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value, CancellationToken.None);
         if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
         {
             ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportUrl);
