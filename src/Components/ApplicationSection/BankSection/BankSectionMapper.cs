@@ -142,7 +142,8 @@ public class BankSectionMapper
             AccountOpenDate = application.Bank?.AccountOpenDate,
             RoutingNumber = application.Bank?.RoutingNumber,
             SelectedConsentDocumentIds = [],
-            BankAddCards = application.Bank?.BankAddCards
+            BankAddCards = application.Bank?.BankAddCards,
+            HasBankAccount = application.Bank?.DoYouHaveBankAccount
         };
         
         // Signed-in users of any kind other than Token always get the add-cards option set to

@@ -73,11 +73,12 @@ public class IdentificationSectionMapper
     }
 
     /// <summary>
-    /// This reads only the application-level identification, with every field null when it is
-    /// missing, and always starts with no consents selected.
+    /// This reads the applicant's identification, which MapToApplication writes, with every field
+    /// null when it is missing, and always starts with no consents selected.
     /// </summary>
     public IdentificationSectionData MapToSection(ApplicationModel application) 
     {
+        application.Identification ??= application.Applicant?.Identification;
         return new IdentificationSectionData
         {
             LocalId = application.Identification?.LocalId,
