@@ -286,6 +286,7 @@ public class LoanApplicationService
 				StoreSelectionSection = await coBorrowerStoreSelectionSectionTask,
 				PersonalPropertySection = await coBorrowerPersonalPropertyTask,
 				VehiclePropertySection = await coBorrowerVehiclePropertyTask,
+				VehiclePropertySectionData = GetUserVehicles(coBorrowerApplicationModelV1),
 				LoanRequestSection = await coBorrowerLoanRequestSectionTask,
 				LoanApplicationLinkSection = await coBorrowerLoanApplicationLinkTask,
 				ForceLanguage = configuration.ForceLanguage,

@@ -55,6 +55,20 @@ public class NewApplicationTests
         app.WaitForAssertion(() => Assert.Equal("ann@example.com", app.Find("#email-address").GetAttribute("value")));
     }
 
+    [Fact]
+    public async Task A_co_borrower_saves_the_vehicle_section_without_a_vehicle_list_of_its_own()
+    {
+        using var ctx = new TestApp();
+        AnswerTheBackEnd(ctx.Http);
+        await ctx.Start("/");
+        var service = ctx.Services.GetRequiredService<Core.LoanApplicationService>();
+
+        var application = await service.Load(Id, CancellationToken.None);
+
+        // Add Applicant makes the co-borrower borrower 2; its consents are saved from its own copy.
+        await service.SaveSelectedConsents(application, Model.ApplicationSectionType.VehiclePropertyInformation, 2, CancellationToken.None);
+    }
+
     private static JObject Json(FlurlCall call) => JObject.Parse(call.RequestBody);
 
     /// <summary>
