@@ -45,6 +45,11 @@ app.MapGet("/api/customerportal/styles/head.css", () => Results.Text("""
 // item1 phone, item2 email, item3 web address
 app.MapGet("/api/company/configuration/support", () => Results.Json(company["support"]));
 app.MapGet("/api/company/configuration/support/{applicationId:guid}/all", (Guid applicationId) => Results.Json(company["support"]));
+app.MapGet("/api/customerportal/company/configuration", () => new
+{
+    companyId = company["companyId"].I(), configurations = Array.Empty<object>(), supportNumber = company["support"]!["item1"].S(),
+    supportEmail = company["support"]!["item2"].S(), supportUrl = new Uri(company["support"]!["item3"].S()!).Authority + "/portal/support"
+});
 
 // ---- System data -------------------------------------------------------------------------
 app.MapGet("/api/options/classes/{name}/items", (string name) => new JsonArray(
@@ -156,9 +161,6 @@ app.MapGet("/api/application/{id:guid}/Version", (Guid id) => WithApp(id, rec =>
 app.MapGet("/api/application/GetApplicationStatus/{id:guid}", (Guid id) => WithApp(id, rec => Results.Json(rec.Status)));
 app.MapGet("/api/application/{id:guid}/configuration", (Guid id) => WithApp(id, rec => Results.Json(configuration)));
 app.MapPost("/api/application/{id:guid}/withdraw", (Guid id) => WithApp(id, rec => { rec.Status = "Withdrawn"; return Results.Ok(); }));
-app.MapGet("/api/customerportal/refinance/checkForLoan/{id:guid}", (Guid id) =>
-    // This stand-in books no loans, so no application has a loan to refinance.
-    WithApp(id, rec => Results.Json(0)));
 app.MapGet("/api/application/{id:guid}/launch_actions", (Guid id, HttpRequest req) =>
 {
     var rec = lms.App(id);
@@ -246,8 +248,9 @@ app.MapGet("/api/customerportal/customer/profile", (HttpRequest req) => lms.Call
     ? Results.Json(new { customerId = c.Id, firstName = c.FirstName, lastName = c.LastName, emailAddress = c.Email, userName = c.UserName, primaryPhone = c.Phone, cards = Array.Empty<object>() })
     : Results.Unauthorized());
 app.MapGet("/api/CustomerPortal/Customer/UserName/{username}/IsValidAndAvailable", (string username) => UserNameProblem(username) is null);
+// Access is granted only to the signed-in customer the application belongs to.
 app.MapGet("/api/customerportal/customer/application/{id:guid}/verify", (Guid id, HttpRequest req) =>
-    lms.Caller(req) is Customer c ? WithApp(id, rec => Results.Json(rec.CustomerId == c.Id)) : Results.Unauthorized());
+    Results.Json(lms.Caller(req) is Customer c && lms.App(id) is AppRecord rec && rec.CustomerId == c.Id));
 app.MapGet("/api/customerportal/customer/application/latest", (HttpRequest req) =>
 {
     var caller = lms.Caller(req);
@@ -395,9 +398,10 @@ app.MapPost("/api/authenticate/handoff/create", async (HttpRequest req) =>
     var authority = body.P("expectedReferrerAuthority").S() ?? new Uri(Lms.BaseUrl).Authority;
     return new { handoffUrl = $"http://{authority}/h/{token}", token };
 });
+// An unknown or used token answers null, which the UI turns into its handoff-failed page.
 app.MapGet("/api/authenticate/handoff/{token}", (string token) => lms.Handoffs.TryRemove(token, out var h)
     ? Results.Json(new { username = h.UserName, token = h.Token, targetRelativePage = h.TargetRelativePage, userKind = h.UserKind })
-    : Results.NotFound());
+    : Results.Text("null", "application/json"));
 app.MapGet("/h/{token}", (string token) => !lms.Handoffs.TryGetValue(token, out var h) ? Page("Handoff", "<p>This link has expired.</p>")
     : h.TargetRelativePage.StartsWith("loan-application", StringComparison.OrdinalIgnoreCase) ? Results.Redirect($"{uiUrl}/h/{token}")
     : Results.Redirect($"/portal/{h.TargetRelativePage.TrimStart('/')}"));
@@ -478,6 +482,8 @@ app.MapPost("/api/application/{id:guid}/documents/VehiclePhotos/{vehicleId}", as
 });
 app.MapPost("/api/application/{id:guid}/documents/UpdateVehiclePhotoStatus/{photoId}/{isActive}", (Guid id, uint photoId, bool isActive) =>
     Results.Json(lms.Photos.TryGetValue(photoId, out var p) && p.AppId == id && lms.Photos.TryUpdate(photoId, p with { IsActive = isActive }, p)));
+
+app.MapOffers(lms);
 
 app.Run(Lms.BaseUrl);
 
