@@ -41,13 +41,17 @@ namespace Zenlaria.Lms.App.LoanApplication.UI
 
             var host = builder.Build();
 
-            // The header's language buttons store the culture and reload; it is applied here.
-            var culture = await host.Services.GetRequiredService<AppJavascript>().GetCulture();
-            if (!string.IsNullOrEmpty(culture))
+            // The header's language buttons store the culture and reload; it is applied here. A
+            // first visit stores US English, which the pages read back from storage.
+            var appJavascript = host.Services.GetRequiredService<AppJavascript>();
+            var culture = await appJavascript.GetCulture();
+            if (string.IsNullOrEmpty(culture))
             {
-                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture);
-                CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture);
+                culture = "en-US";
+                await appJavascript.SetCulture(culture);
             }
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture);
+            CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture);
 
             // App reads SessionContext.RelatedProducts on its first render.
             await host.Services.GetRequiredService<SessionContext>().Prepare();
