@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
+using static Lms;
 
 /// <summary>Maps the decision and offer endpoints; amounts are computed from the stored application.</summary>
 public static class Offers
@@ -29,8 +30,6 @@ public static class Offers
         }
 
         JsonNode? Model(long? id) => models.FirstOrDefault(m => m.P("id").I() == id);
-        IResult With(Guid id, Func<AppRecord, IResult> answer) =>
-            lms.App(id) is AppRecord rec ? answer(rec) : Results.NotFound(new { message = $"Application {id} was not found." });
         IEnumerable<JsonNode> Funding(JsonNode m) => m["fundingMethods"]!.AsArray()
             .Select(i => data["fundingMethods"]!.AsArray().First(f => f.P("id").I() == i.I())!);
         string? BankAccount(AppRecord? rec) => Lms.Digits(rec?.Primary.P("bank").P("accountNumber").S()) is { Length: >= 4 } n ? n : null;
@@ -188,7 +187,7 @@ public static class Offers
             rec.Notes["workflow"] = $"{DateTime.Now:o} identity verification resumed";
             return Results.Json("Approve");
         });
-        app.MapPost("/api/application/{id:guid}/initialSubmit", (Guid id) => With(id, rec =>
+        app.MapPost("/api/application/{id:guid}/initialSubmit", (Guid id) => lms.WithApp(id, rec =>
         {
             lock (rec)
             {
@@ -206,7 +205,7 @@ public static class Offers
         app.MapPost("/api/application/{id:guid}/decision/email", async (Guid id, HttpRequest req) =>
         {
             var link = (await Body(req)).P("linkUrl").S();
-            return With(id, rec =>
+            return lms.WithApp(id, rec =>
             {
                 var decision = rec.Decision?["isApproved"].B() == true ? "approved" : "declined";
                 Console.WriteLine($"[email to {rec.Primary.P("emailAddress").S()}] Your {company["name"]} loan application was {decision}. " +
@@ -214,17 +213,17 @@ public static class Offers
                 return Results.Ok();
             });
         });
-        app.MapPost("/api/application/{id:guid}/decision/full", (Guid id) => With(id, rec =>
+        app.MapPost("/api/application/{id:guid}/decision/full", (Guid id) => lms.WithApp(id, rec =>
         {
             if (rec.Status is "Withdrawn") return Results.BadRequest(new { message = "The application was withdrawn." });
             lock (rec) rec.Decision ??= Decide(rec);
             return Results.Json(new JsonObject { ["isApproved"] = rec.Decision["isApproved"]!.DeepClone(), ["offers"] = rec.Decision["offers"]!.DeepClone() });
         }));
-        app.MapGet("/api/application/{id:guid}/presentOffer", (Guid id) => With(id, rec => Results.Json(rec.Status is "AppOffered")));
+        app.MapGet("/api/application/{id:guid}/presentOffer", (Guid id) => lms.WithApp(id, rec => Results.Json(rec.Status is "AppOffered")));
         app.MapGet("/api/LexisNexis/CheckSASLogForOTPResponse/{id:guid}", (Guid id) =>
             // No LexisNexis one-time passcode check runs here, so its log never has an entry.
-            With(id, rec => Results.Json(false)));
-        app.MapGet("/api/application/{id:guid}/decision/document", (Guid id) => With(id, rec =>
+            lms.WithApp(id, rec => Results.Json(false)));
+        app.MapGet("/api/application/{id:guid}/decision/document", (Guid id) => lms.WithApp(id, rec =>
         {
             JsonObject decision;
             lock (rec) decision = rec.Decision ??= Decide(rec);
@@ -247,7 +246,7 @@ public static class Offers
         }));
 
         // ---- Amounts, funding, estimates, payments, ancillary products ------------------------------
-        app.MapGet("/api/Application/{id:guid}/loan_models/Amounts", (Guid id, HttpRequest req) => With(id, rec => Results.Json(new JsonArray(
+        app.MapGet("/api/Application/{id:guid}/loan_models/Amounts", (Guid id, HttpRequest req) => lms.WithApp(id, rec => Results.Json(new JsonArray(
             req.Query["loanModelIdArray"].Select(v => Model(long.TryParse(v, out var n) ? n : -1)).OfType<JsonNode>().Select(m => (JsonNode?)new JsonObject
             {
                 ["loanModelId"] = m.P("id").I(),
@@ -323,7 +322,7 @@ public static class Offers
         // ---- Submission and signing ------------------------------------------------------------------
         app.MapGet("/api/CustomerPortal/Customer/Loan/IsEligible", (HttpRequest req) => Results.Json(lms.Caller(req) is Customer c && !c.MustCall
             && lms.Loans.Values.Count(l => l.IsOpen && l.CustomerId == c.Id) < (data["maxOpenLoans"].I() ?? 1)));
-        app.MapPost("/api/application/{id:guid}/customer/applicationconsentdocuments", (Guid id) => With(id, rec =>
+        app.MapPost("/api/application/{id:guid}/customer/applicationconsentdocuments", (Guid id) => lms.WithApp(id, rec =>
         {
             rec.Notes["consentDocuments"] = $"{DateTime.Now:o} signed: {string.Join(",", rec.Signed.Keys)}";
             return Results.Ok();
@@ -331,12 +330,12 @@ public static class Offers
         app.MapPost("/api/customerportal/customer/communications/optin/{id:guid}", async (Guid id, HttpRequest req) =>
         {
             var body = await Body(req);
-            return With(id, rec => { rec.Notes["optIn"] = body?.ToJsonString() ?? "[]"; return Results.Ok(); });
+            return lms.WithApp(id, rec => { rec.Notes["optIn"] = body?.ToJsonString() ?? "[]"; return Results.Ok(); });
         });
         app.MapPost("/api/application/{id:guid}/submit", async (Guid id, HttpRequest req) =>
         {
             var body = await Body(req);
-            return With(id, rec =>
+            return lms.WithApp(id, rec =>
             {
                 lock (rec)
                 {
@@ -431,7 +430,7 @@ public static class Offers
             Results.Json(new { value = (data["refinanceRestrictedToCurrentLoanModel"].B() ?? false).ToString() }));
         // The customer's latest open loan, other than one this application booked; it takes
         // precedence over the fixed answer Program.cs maps on the same route.
-        app.MapGet("/api/customerportal/refinance/checkForLoan/{id:guid}", (Guid id) => With(id, rec => Results.Json(
+        app.MapGet("/api/customerportal/refinance/checkForLoan/{id:guid}", (Guid id) => lms.WithApp(id, rec => Results.Json(
             lms.Loans.Values.Where(l => l.IsOpen && rec.CustomerId == l.CustomerId && l.Id != rec.Submission?["loanId"].I())
                 .OrderByDescending(l => l.Id).FirstOrDefault()?.Id ?? 0)));
         app.MapGet("/api/CustomerPortal/Loans/Details/{loanId}", (uint loanId) => lms.Loans.TryGetValue(loanId, out var l)
@@ -564,14 +563,4 @@ public static class Offers
         pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
         return Encoding.Latin1.GetBytes(pdf.ToString());
     }
-
-    private static async Task<JsonNode?> Body(HttpRequest req)
-    {
-        var text = await new StreamReader(req.Body).ReadToEndAsync();
-        try { return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text); } catch (System.Text.Json.JsonException) { return null; }
-    }
-
-    private static IResult Page(string title, string body) => Results.Content(
-        $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode(title)}</title><link rel=\"stylesheet\" href=\"{Lms.BaseUrl}/api/customerportal/styles/head.css\"></head>" +
-        $"<body><div class=\"client-logo\"></div><h1>{WebUtility.HtmlEncode(title)}</h1>{body}</body></html>", "text/html");
 }

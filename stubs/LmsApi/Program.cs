@@ -7,6 +7,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using static Lms;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddCors(o => o.AddDefaultPolicy(p => p.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
@@ -138,14 +139,14 @@ app.MapPost("/api/application/v2/Create", async (HttpRequest req, string? qr) =>
     lms.Apps[rec.Id] = rec;
     return Results.Json(rec.Id);
 });
-app.MapGet("/api/application/v2/{id:guid}", (Guid id) => WithApp(id, rec =>
+app.MapGet("/api/application/v2/{id:guid}", (Guid id) => lms.WithApp(id, rec =>
 {
     lock (rec) return Results.Text(rec.Model.ToJsonString(), "application/json");
 }));
 app.MapPost("/api/application/v2/{id:guid}", async (Guid id, HttpRequest req) =>
 {
     var body = await Body(req);
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         if (body is not JsonObject model) return Results.BadRequest(new { message = "An application model is required." });
         if (rec.Status is "Withdrawn") return Results.BadRequest(new { message = "The application was withdrawn." });
@@ -157,10 +158,10 @@ app.MapPost("/api/application/v2/{id:guid}", async (Guid id, HttpRequest req) =>
         return Results.Ok();
     });
 });
-app.MapGet("/api/application/{id:guid}/Version", (Guid id) => WithApp(id, rec => Results.Json(2)));
-app.MapGet("/api/application/GetApplicationStatus/{id:guid}", (Guid id) => WithApp(id, rec => Results.Json(rec.Status)));
-app.MapGet("/api/application/{id:guid}/configuration", (Guid id) => WithApp(id, rec => Results.Json(configuration)));
-app.MapPost("/api/application/{id:guid}/withdraw", (Guid id) => WithApp(id, rec => { rec.Status = "Withdrawn"; return Results.Ok(); }));
+app.MapGet("/api/application/{id:guid}/Version", (Guid id) => lms.WithApp(id, rec => Results.Json(2)));
+app.MapGet("/api/application/GetApplicationStatus/{id:guid}", (Guid id) => lms.WithApp(id, rec => Results.Json(rec.Status)));
+app.MapGet("/api/application/{id:guid}/configuration", (Guid id) => lms.WithApp(id, rec => Results.Json(configuration)));
+app.MapPost("/api/application/{id:guid}/withdraw", (Guid id) => lms.WithApp(id, rec => { rec.Status = "Withdrawn"; return Results.Ok(); }));
 app.MapGet("/api/application/{id:guid}/launch_actions", (Guid id, HttpRequest req) =>
 {
     var rec = lms.App(id);
@@ -174,7 +175,7 @@ app.MapGet("/api/application/{id:guid}/launch_actions", (Guid id, HttpRequest re
 app.MapPost("/api/application/{id:guid}/situate", async (Guid id, HttpRequest req) =>
 {
     var selected = (uint)((await Body(req)).P("selectedStoreLocation").I() ?? 0);
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         if (selected > 0)
         {
@@ -190,7 +191,7 @@ app.MapPost("/api/application/{id:guid}/situate", async (Guid id, HttpRequest re
             : Results.Json(new { resolvedStoreLocation = near.P("storeId").I(), explanation = $"First store in the applicant's state {state}." });
     });
 });
-app.MapGet("/api/application/{id:guid}/eligibility/checkeligibility", (Guid id) => WithApp(id, rec =>
+app.MapGet("/api/application/{id:guid}/eligibility/checkeligibility", (Guid id) => lms.WithApp(id, rec =>
 {
     var reasons = new List<string>();
     var state = PrimaryAddress(rec).P("stateAbbreviation").S();
@@ -200,7 +201,7 @@ app.MapGet("/api/application/{id:guid}/eligibility/checkeligibility", (Guid id) 
 }));
 
 // ---- Customers: exists, register, sync, profile, username ------------------------------------
-app.MapGet("/api/application/{id:guid}/customer/exists", (Guid id) => WithApp(id, rec =>
+app.MapGet("/api/application/{id:guid}/customer/exists", (Guid id) => lms.WithApp(id, rec =>
 {
     var ssn = Lms.Digits(rec.Primary.P("ssn").S());
     var email = rec.Primary.P("emailAddress").S();
@@ -217,7 +218,7 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
 {
     var body = await Body(req);
     var caller = lms.Caller(req);
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         lock (rec)
         {
@@ -243,7 +244,7 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
         }
     });
 });
-app.MapPost("/api/application/{id:guid}/customer/sync", (Guid id) => WithApp(id, rec => { lock (rec) SyncCustomer(rec); return Results.Ok(); }));
+app.MapPost("/api/application/{id:guid}/customer/sync", (Guid id) => lms.WithApp(id, rec => { lock (rec) SyncCustomer(rec); return Results.Ok(); }));
 app.MapGet("/api/customerportal/customer/profile", (HttpRequest req) => lms.Caller(req) is Customer c
     ? Results.Json(new { customerId = c.Id, firstName = c.FirstName, lastName = c.LastName, emailAddress = c.Email, userName = c.UserName, primaryPhone = c.Phone, cards = Array.Empty<object>() })
     : Results.Unauthorized());
@@ -274,7 +275,7 @@ app.MapPost("/api/customerportal/customer/application", (HttpRequest req) =>
 });
 
 // ---- Consents --------------------------------------------------------------------------------
-app.MapGet("/api/application/{id:guid}/consents/configuration", (Guid id) => WithApp(id, rec => Results.Json(new JsonArray(
+app.MapGet("/api/application/{id:guid}/consents/configuration", (Guid id) => lms.WithApp(id, rec => Results.Json(new JsonArray(
     lms.Consents["sections"]!.AsArray().Select(s => (JsonNode?)new JsonObject
     {
         ["section"] = s!["section"]!.DeepClone(), ["heading"] = s["heading"]!.DeepClone(),
@@ -284,7 +285,7 @@ app.MapGet("/api/application/{id:guid}/consents/configuration", (Guid id) => Wit
             ["downloadToken"] = lms.DocumentToken(id, (uint)d["id"].I()!), ["cultureName"] = null
         }).ToArray())
     }).ToArray()))));
-app.MapGet("/api/application/{id:guid}/consents/document/{token}", (Guid id, string token) => WithApp(id, rec =>
+app.MapGet("/api/application/{id:guid}/consents/document/{token}", (Guid id, string token) => lms.WithApp(id, rec =>
 {
     var doc = lms.Consents["sections"]!.AsArray().SelectMany(s => s!["documents"]!.AsArray()).FirstOrDefault(d => lms.DocumentToken(id, (uint)d!["id"].I()!) == token);
     return doc is null ? Results.NotFound() : Page(doc["title"].S()!, $"<p>{WebUtility.HtmlEncode(doc["text"].S())}</p>");
@@ -292,7 +293,7 @@ app.MapGet("/api/application/{id:guid}/consents/document/{token}", (Guid id, str
 app.MapPost("/api/application/{id:guid}/consents/section/{sectionTypeId:int}/borrower/{borrower:int}/select", async (Guid id, int sectionTypeId, int borrower, HttpRequest req) =>
 {
     var ids = ((await Body(req)) as JsonArray ?? []).Select(x => (uint)(x.I() ?? 0)).ToArray();
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         var section = sectionTypeId >= 0 && sectionTypeId < sectionNames.Length ? sectionNames[sectionTypeId] : "Unknown";
         var docs = lms.Consents["sections"]!.AsArray().FirstOrDefault(s => s!["section"].S() == section)?["documents"]?.AsArray() ?? [];
@@ -304,7 +305,7 @@ app.MapPost("/api/application/{id:guid}/consents/section/{sectionTypeId:int}/bor
         return Results.Ok();
     });
 });
-app.MapGet("/api/application/{id:guid}/customer/consentsAndDisclosures", (Guid id) => WithApp(id, rec => Results.Json(
+app.MapGet("/api/application/{id:guid}/customer/consentsAndDisclosures", (Guid id) => lms.WithApp(id, rec => Results.Json(
     lms.Consents["signing"]!.AsArray().Select(d =>
     {
         var docId = (uint)d!["id"].I()!;
@@ -408,15 +409,15 @@ app.MapGet("/h/{token}", (string token) => !lms.Handoffs.TryGetValue(token, out 
 
 // ---- Vehicles, BlackBook, vehicle photos ---------------------------------------------------
 app.MapGet("/api/application/{id:guid}/customer/GetCustomerVehicles", (Guid id) =>
-    WithApp(id, rec => Results.Json(new JsonArray(CustomerOf(rec)?.Vehicles.Select(v => (JsonNode?)v.DeepClone()).ToArray() ?? []))));
-app.MapGet("/api/application/GetCustomerVehiclesInLoanApplications/{id:guid}", (Guid id) => WithApp(id, rec => Results.Json(new JsonArray(
+    lms.WithApp(id, rec => Results.Json(new JsonArray(CustomerOf(rec)?.Vehicles.Select(v => (JsonNode?)v.DeepClone()).ToArray() ?? []))));
+app.MapGet("/api/application/GetCustomerVehiclesInLoanApplications/{id:guid}", (Guid id) => lms.WithApp(id, rec => Results.Json(new JsonArray(
     lms.Apps.Values.Where(a => a.Id != id && a.CustomerId is not null && a.CustomerId == rec.CustomerId && a.Status != "Withdrawn")
         .SelectMany(a => (a.Primary.P("vehicleProperties") as JsonArray ?? []).Where(v => v.P("secureLoanWithVehicle").B() == true))
         .Select(v => v!.DeepClone()).ToArray()))));
 app.MapPost("/api/application/{id:guid}/customer/SaveCustomerVehicles/{storeId}", async (Guid id, HttpRequest req) =>
 {
     var posted = (await Body(req)) as JsonArray ?? [];
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         if (CustomerOf(rec) is not Customer customer) return Results.BadRequest(new { message = "Register before saving vehicles." });
         var saved = new JsonArray();
@@ -461,17 +462,17 @@ app.MapGet("/api/appraisal/BlackBookSOAP/BlackBookLookup", (string? vin, string?
         makes = new[] { match.P("make").S() }, models = new[] { match.P("model").S() }, years = match.P("years"), estimatedValue = value
     });
 });
-app.MapGet("/api/application/{id:guid}/documents/VehiclePhotos/{vehicleId}", (Guid id, uint vehicleId) => WithApp(id, rec => Results.Json(
+app.MapGet("/api/application/{id:guid}/documents/VehiclePhotos/{vehicleId}", (Guid id, uint vehicleId) => lms.WithApp(id, rec => Results.Json(
     lms.Photos.Values.Where(p => p.AppId == id && p.VehicleId == vehicleId).OrderBy(p => p.Id)
         .Select(p => new { id = p.Id, isActive = p.IsActive, fullFile = p.DataUri, createdDate = p.Created, name = p.Name }))));
-app.MapGet("/api/application/{id:guid}/documents/VehiclePhotos/thumbnails/{vehicleId}", (Guid id, uint vehicleId) => WithApp(id, rec => Results.Json(
+app.MapGet("/api/application/{id:guid}/documents/VehiclePhotos/thumbnails/{vehicleId}", (Guid id, uint vehicleId) => lms.WithApp(id, rec => Results.Json(
     lms.Photos.Values.Where(p => p.AppId == id && p.VehicleId == vehicleId && p.IsActive).ToDictionary(p => p.Id.ToString(), p => p.DataUri))));
 app.MapPost("/api/application/{id:guid}/documents/VehiclePhotos/{vehicleId}", async (Guid id, uint vehicleId, HttpRequest req) =>
 {
     var body = await Body(req);
     var ext = (body.P("extension").S() ?? "").TrimStart('.').ToLowerInvariant();
     var data = body.P("stream").S() ?? "";
-    return WithApp(id, rec =>
+    return lms.WithApp(id, rec =>
     {
         if (ext is not ("jpg" or "jpeg" or "png" or "tiff")) return Results.BadRequest(new { message = "Photos must be jpg, jpeg, png or tiff." });
         if (data.Length == 0 || data.Length * 3L / 4 > 4 * 1024 * 1024) return Results.BadRequest(new { message = "Photos must be between 1 byte and 4 MB." });
@@ -488,19 +489,6 @@ app.MapOffers(lms);
 app.Run(Lms.BaseUrl);
 
 // ---- Helpers ---------------------------------------------------------------------------------
-static async Task<JsonNode?> Body(HttpRequest req)
-{
-    var text = await new StreamReader(req.Body).ReadToEndAsync();
-    try { return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text); } catch (System.Text.Json.JsonException) { return null; }
-}
-
-static IResult Page(string title, string body) => Results.Content(
-    $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode(title)}</title><link rel=\"stylesheet\" href=\"{Lms.BaseUrl}/api/customerportal/styles/head.css\"></head>" +
-    $"<body><div class=\"client-logo\"></div><h1>{WebUtility.HtmlEncode(title)}</h1>{body}</body></html>", "text/html");
-
-IResult WithApp(Guid id, Func<AppRecord, IResult> answer) =>
-    lms.App(id) is AppRecord rec ? answer(rec) : Results.NotFound(new { message = $"Application {id} was not found." });
-
 bool ValidQr(string code) => company["qrCodes"]!.AsArray().Any(c => string.Equals(c.S(), code.Trim(), StringComparison.OrdinalIgnoreCase));
 
 Customer? CustomerOf(AppRecord rec) => rec.CustomerId is uint c && lms.Customers.TryGetValue(c, out var customer) ? customer : null;
