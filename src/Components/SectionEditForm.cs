@@ -354,6 +354,10 @@ public class SectionEditForm<TSectionData, TSectionConfiguration> : ComponentBas
         Console.WriteLine("{* SectionEditForm.SubmitPreQualification *} Before After Application");
 
         await this.AfterApplicationUpdate.InvokeAsync(sectionDetails);
+        if (sectionDetails.CancelNavigation)
+        {
+            return;
+        }
 
         // Identify if we should attempt to send the loan app link text message
         bool? sendLoanAppLink = this.NavigationContext.Application.LoanApplicationLinkSection.Data.LoanApplicationLink;

@@ -151,6 +151,8 @@ public partial class PreQualSectionComponent : ComponentBase
         }
 
         CustomerExistActionDetails existsAction = await LoanApplicationService.CheckCustomerExists(Application.ApplicationId, CancellationToken.None);
+        // A prompt page replaces the move on to General.
+        applicationSectionDetails.CancelNavigation = existsAction.Action != CustomerExistsAction.Continue;
         switch (existsAction.Action)
         {
             case CustomerExistsAction.PromptLogin:
