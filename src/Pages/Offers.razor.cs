@@ -280,6 +280,8 @@ public class Offers : ComponentBase, IDisposable
             NavigationManager.NavigateTo("/error", false);
         }
 
+        // A check that stopped the submission shows the page again, with its message.
+        display = display || !string.IsNullOrEmpty(errorMessage);
     }
 
     private async void SubmitSelection()
@@ -304,7 +306,7 @@ public class Offers : ComponentBase, IDisposable
         if (OffersService.SelectedLoanModel.LoanClassType == LoanClassType.Draw)
         {
             var isValidDraw = false;
-            if (OffersService.DrawAmount >= OffersService.LoanValues.MinimumDrawAmount 
+            if (OffersService.IsNoDraw == true || OffersService.DrawAmount >= OffersService.LoanValues.MinimumDrawAmount 
                 && OffersService.DrawAmount <= OffersService.LoanAmount 
                 && OffersService.DrawAmount % LoanAmountModifier == 0)
             {

@@ -81,6 +81,48 @@ public class EntryPointTests
     }
 
     [Fact]
+    public async Task A_dealer_who_answers_Yes_texts_the_applicant_the_link_and_returns_to_the_retail_portal()
+    {
+        using var ctx = new TestApp();
+        ctx.Http.ForCallsTo(Api + "/authenticate/handoff/d1").RespondWithJson(new
+        {
+            username = "dana", token = "jwt-d", targetRelativePage = $"loan-application/{Id}/1#loanapplicationlink", userKind = "Dealer"
+        });
+        ctx.Http.ForCallsTo($"{Api}/application/v2/{Id}").WithVerb(HttpMethod.Get).RespondWithJson(new
+        {
+            PrimaryApplicant = new { CustomerId = 7, FirstName = "Ann", PhoneNumbers = new[] { new { IsPrimary = true, Number = "(214) 555-0100" } } },
+            CoBorrowers = Array.Empty<object>()
+        });
+        ctx.Http.ForCallsTo($"{Api}/application/{Id}/configuration").RespondWithJson(new
+        {
+            ApplicationSectionConfigurationModels = new[]
+            {
+                Section("General", "FirstName", "MiddleName LastName Suffix Email Phone PhoneType VerificationPhoneType Birthdate SsnId "
+                    + "ConfirmSsnId HeardAbout Military UserName Password ConfirmPassword"),
+                Section("LoanApplicationLink", "LoanApplicationLink", "")
+            }
+        });
+        ctx.Http.ForCallsTo($"{Api}/customerportal/customer/application/{Id}/verify").RespondWithJson(true);
+        ctx.Http.ForCallsTo($"{Api}/customerportal/refinance/checkForLoan/{Id}").RespondWithJson(0);
+        ctx.Http.ForCallsTo($"{Api}/RetailPortal/Application/{Id}").RespondWithJson(new { customerPortalAccessUri = "/applications/" + Id });
+        ctx.Http.ForCallsTo(Api + "/RetailPortal/User/0/locations").RespondWithJson(new { count = 1, items = new[] { new { phone = "(555) 010-4040" } } });
+        ctx.Http.ForCallsTo(Api + "/RetailPortal/Partner").RespondWithJson(new { count = 1, items = new[] { new { companyName = "Harbor Auto Sales" } } });
+        ctx.Http.ForCallsTo(Api + "/Communication/TextApplicationLink").RespondWithJson(new { result = true });
+        AnswerTheLandingPages(ctx.Http);
+        await ctx.Start("/h/d1");
+
+        var app = ctx.Render<App>();
+
+        app.WaitForElement("#send-loan-app-link_True").Change("True");
+        app.Find("#loan-app-link-section-form button[type=submit]").Click();
+
+        app.WaitForAssertion(() => Assert.Equal("http://retail.test/home", Nav(ctx).Uri));
+        ctx.Http.ShouldHaveCalled(Api + "/Communication/TextApplicationLink").WithVerb(HttpMethod.Post).With(call =>
+            call.RequestBody.Contains("\"PhoneNumber\":\"2145550100\"") && call.RequestBody.Contains("complete your Harbor Auto Sales loan application")
+            && call.RequestBody.Contains($"/applications/{Id}") && call.RequestBody.Contains("Call (555) 010-4040"));
+    }
+
+    [Fact]
     public async Task An_unknown_QR_code_creates_nothing_and_shows_the_lenders_configured_text()
     {
         using var ctx = new TestApp();
@@ -147,7 +189,7 @@ public class EntryPointTests
     {
         Section = name,
         IsVisible = true,
-        FieldConfigurations = hidden.Split(' ').Select(field => new { Field = field, FieldVisibility = "Hidden" })
+        FieldConfigurations = hidden.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(field => new { Field = field, FieldVisibility = "Hidden" })
             .Prepend(new { Field = shown, FieldVisibility = "Optional" })
     };
 
