@@ -64,6 +64,9 @@ namespace ConvertApp
                 //Vehicles
                 VehicleProperties(isCoborrower);
 
+                //loan application link
+                LoanApplicationLink(isCoborrower);
+
                 
                 
 

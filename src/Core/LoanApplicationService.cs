@@ -477,6 +477,7 @@ public class LoanApplicationService
 				this.vehiclePropertySectionMapper.MapToApplication(applicationModel, application.VehiclePropertySection.Data, application.VehiclePropertySectionData, numberOfBorrowers: 1);
 			
 			this.preQualSectionMapper.MapToApplication(applicationModel, application.PreQualificationSection.Data);
+			this.loanApplicationLinkSectionMapper.MapToApplication(applicationModel, application.LoanApplicationLinkSection.Data);
 		}
 
 		var jsonModelV1Data = JsonConvert.SerializeObject(applicationModel, Formatting.Indented);

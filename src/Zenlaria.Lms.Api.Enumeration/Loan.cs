@@ -26,8 +26,9 @@ public enum PaymentType
     ElectronicType,
     BankAccount,
     DebitCard,
-    CreditDebitCard,
-    Card
+    // The offers, payment and refinance parts name a saved card three ways: one payment type.
+    CreditDebitCard = DebitCard,
+    Card = DebitCard
 }
 
 /// <summary>

@@ -12,11 +12,13 @@ public class TunlApiRequest
 }
 
 /// <summary>
-/// The Tunl iframe settings, handed whole to the page script; Message is "SUCCESS" when usable.
+/// The Tunl iframe settings, handed whole to the page script (which opens IframeUrl); Message is
+/// "SUCCESS" when usable.
 /// </summary>
 public class TunlIframeUrlResponse
 {
     public string Message { get; set; }
+    public string IframeUrl { get; set; }
 }
 
 /// <summary>

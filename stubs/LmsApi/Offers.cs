@@ -44,10 +44,16 @@ public static class Offers
                 ["requireEnrollAutomaticPayments"] = f.P("requireAutoPay").B() ?? false
             }).ToArray());
 
-        // The application's bank account is the one way to pay that this stand-in knows.
-        JsonArray PaymentMethods(AppRecord rec) => new(BankAccount(rec) is string account
+        // The ways to pay: the application's bank account and the customer's saved cards.
+        JsonArray PaymentMethods(AppRecord rec) => new((BankAccount(rec) is string account
             ? [new JsonObject { ["paymentId"] = 1, ["paymentType"] = "BankAccount", ["paymentName"] = rec.Primary.P("bank").P("name").S() ?? "Bank account", ["paymentAccountNumber"] = account }]
-            : []);
+            : Array.Empty<JsonNode?>())
+            .Concat((rec.CustomerId is uint id && lms.Customers.TryGetValue(id, out var c) ? c.Cards.ToArray() : []).Select(card => (JsonNode?)new JsonObject
+            {
+                ["paymentId"] = card["customerCardId"]!.DeepClone(), ["paymentType"] = "DebitCard", ["paymentName"] = "Card",
+                ["paymentAccountNumber"] = card["accountNumberMasked"]!.DeepClone(), ["cardType"] = card["cardType"]!.DeepClone(),
+                ["paymentExpirationDate"] = new DateTime((int)(card["expirationYear"].I() % 100 + 2000)!, (int)card["expirationMonth"].I()!, 1).AddMonths(1).AddDays(-1)
+            })).ToArray());
 
         IEnumerable<JsonNode> Products(JsonNode m, decimal? amount) => data["ancillaryProducts"]!.AsArray()
             .Where(p => m["ancillaryProducts"]!.AsArray().Any(i => i.I() == p.P("id").I()) && (amount is null || amount >= (p.P("minAmount").D() ?? 0)))!;
@@ -352,7 +358,8 @@ public static class Offers
                         : m.P("enrollAutoPay").B() == true && !autoPay ? "This loan requires automatic payments."
                         : autoPay && PaymentMethods(rec).All(p => p.P("paymentId").I() != body.P("paymentMethodId").I()) ? "Choose how to make the automatic payments."
                         : ClassOf(m) == 4 && draw != 0 && (draw > amount || draw < (m.P("minimumDraw").D() ?? 0)) ? "The draw must be between the minimum draw and the credit limit."
-                        : optional.Except(OptionalFees(m, amount).Select(f => f.Id)).Any() ? "An optional product is not offered with this loan." : null;
+                        : optional.Except(OptionalFees(m, amount).Select(f => f.Id)).Any() ? "An optional product is not offered with this loan."
+                        : RefinanceProblem(rec, body);
                     if (problem is not null) return Results.BadRequest(new { message = problem });
                     var model = Model(modelId)!;
                     var isLine = ClassOf(model) == 4;
@@ -428,8 +435,7 @@ public static class Offers
         // ---- Refinance ------------------------------------------------------------------------------
         app.MapGet("/api/CustomerPortal/Company/GetRefinanceRestrictedToCurrentLoanModelRule", () =>
             Results.Json(new { value = (data["refinanceRestrictedToCurrentLoanModel"].B() ?? false).ToString() }));
-        // The customer's latest open loan, other than one this application booked; it takes
-        // precedence over the fixed answer Program.cs maps on the same route.
+        // The customer's latest open loan, other than one this application booked.
         app.MapGet("/api/customerportal/refinance/checkForLoan/{id:guid}", (Guid id) => lms.WithApp(id, rec => Results.Json(
             lms.Loans.Values.Where(l => l.IsOpen && rec.CustomerId == l.CustomerId && l.Id != rec.Submission?["loanId"].I())
                 .OrderByDescending(l => l.Id).FirstOrDefault()?.Id ?? 0)));
@@ -438,9 +444,14 @@ public static class Offers
         app.MapGet("/api/customerportal/Loans/{loanId}", (uint loanId) => lms.Loans.TryGetValue(loanId, out var l)
             ? Results.Json(new { payoffAmount = l.PayoffAmount, nextPaymentDate = l.NextPaymentDate, amountDue = l.AmountDue }) : Results.NotFound());
         // The payment due soon (within the refinance payment window) must be made before refinancing.
+        decimal Required(Loan l) => l.NextPaymentDate <= Today.AddDays(data["refinancePaymentWindowDays"].I() ?? 7) ? l.AmountDue : 0m;
         app.MapGet("/api/CustomerPortal/refinance/{loanId}/{amountRequested}/estimate", (uint loanId) => lms.Loans.TryGetValue(loanId, out var l)
-            ? Results.Json(new { paymentAmountRequiredToRefinance = l.NextPaymentDate <= Today.AddDays(data["refinancePaymentWindowDays"].I() ?? 7) ? l.AmountDue : 0m })
-            : Results.NotFound());
+            ? Results.Json(new { paymentAmountRequiredToRefinance = Required(l) }) : Results.NotFound());
+        // Each loan a submission refinances must be an open loan of the applicant, paid at least what it requires.
+        string? RefinanceProblem(AppRecord rec, JsonNode? body) => (body.P("refinanceData") as JsonArray ?? []).Select(r =>
+            !lms.Loans.TryGetValue((uint)(r.P("headerId").I() ?? 0), out var l) || !l.IsOpen || l.CustomerId != rec.CustomerId ? $"Loan {r.P("headerId").I()} is not an open loan of yours."
+            : (r.P("payment").P("amount").D() ?? 0) < Required(l) ? $"Loan {l.Id} needs a payment of {Money(Required(l))} before it is refinanced." : null)
+            .FirstOrDefault(p => p is not null);
     }
 
     private static int ClassOf(JsonNode m) => m.P("class").S() switch { "Payday" => 1, "LineOfCredit" => 4, _ => 2 };

@@ -160,7 +160,25 @@ app.MapPost("/api/application/v2/{id:guid}", async (Guid id, HttpRequest req) =>
 });
 app.MapGet("/api/application/{id:guid}/Version", (Guid id) => lms.WithApp(id, rec => Results.Json(2)));
 app.MapGet("/api/application/GetApplicationStatus/{id:guid}", (Guid id) => lms.WithApp(id, rec => Results.Json(rec.Status)));
-app.MapGet("/api/application/{id:guid}/configuration", (Guid id) => lms.WithApp(id, rec => Results.Json(configuration)));
+// A dealer (retail portal user) is asked instead whether to text the applicant a link, with which the
+// applicant signs the consents.
+app.MapGet("/api/application/{id:guid}/configuration", (Guid id, HttpRequest req) => lms.WithApp(id, rec =>
+{
+    if (lms.Claims(req).P("kind").S() != "Dealer") return Results.Json(configuration);
+    var forDealer = configuration.DeepClone();
+    foreach (var section in forDealer["applicationSectionConfigurationModels"]!.AsArray().Where(s => s.P("section").S() is "LoanApplicationLink" or "ConsentsDisclosures"))
+        section!["isVisible"] = section.P("section").S() == "LoanApplicationLink";
+    return Results.Json(forDealer);
+}));
+// The prequalification decision, from the prequal data stored on the primary applicant.
+app.MapPost("/api/application/{id:guid}/preQualInitialSubmit", (Guid id) => lms.WithApp(id, rec =>
+{
+    var prequal = rec.Primary.P("preQualification");
+    if (prequal.P("hasBeenSubmitted").B() != true) return Results.Json(new { isError = true, isApproved = false, errorMessage = "No prequalification was submitted." });
+    var residence = prequal.P("stateResidenceId").S();
+    var state = lms.States.FirstOrDefault(s => s.P("stateId").S() == residence || s.P("abbrev").S() == residence).P("abbrev").S();
+    return Results.Json(new { isError = false, isApproved = lms.LendsIn(state) && prequal.P("requiredLoanAmount").D() > 0, errorMessage = (string?)null });
+}));
 app.MapPost("/api/application/{id:guid}/withdraw", (Guid id) => lms.WithApp(id, rec => { rec.Status = "Withdrawn"; return Results.Ok(); }));
 app.MapGet("/api/application/{id:guid}/launch_actions", (Guid id, HttpRequest req) =>
 {
@@ -203,15 +221,16 @@ app.MapGet("/api/application/{id:guid}/eligibility/checkeligibility", (Guid id) 
 // ---- Customers: exists, register, sync, profile, username ------------------------------------
 app.MapGet("/api/application/{id:guid}/customer/exists", (Guid id) => lms.WithApp(id, rec =>
 {
-    var ssn = Lms.Digits(rec.Primary.P("ssn").S());
-    var email = rec.Primary.P("emailAddress").S();
+    var ssn = Lms.Digits(Field(rec, "ssn"));
+    var email = Field(rec, "emailAddress");
     var match = lms.Customers.Values.FirstOrDefault(c => c.Id != rec.CustomerId &&
         ((ssn.Length == 9 && Lms.Digits(c.Ssn) == ssn) || (!string.IsNullOrWhiteSpace(email) && string.Equals(c.Email, email, StringComparison.OrdinalIgnoreCase))));
     return Results.Json(new
     {
         exists = match is not null, canLogin = match?.UserName is not null, mustCall = match?.MustCall ?? false,
         canRegister = match is { UserName: null, MustCall: false }, overrideLoginURL = (string?)null,
-        mobileProfileExists = match?.UserName is not null, isMobileProfileComplete = match?.Password is not null
+        // The profile is the matching customer's, or that of the customer the application already belongs to.
+        mobileProfileExists = (match ?? CustomerOf(rec))?.UserName is not null, isMobileProfileComplete = (match ?? CustomerOf(rec))?.Password is not null
     });
 }));
 app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, HttpRequest req) =>
@@ -226,11 +245,15 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
             {
                 return linked == caller?.Id ? Results.Text(lms.Token(caller)) : Results.Conflict(new { message = "This application already belongs to a customer." });
             }
-            var userName = body.P("userName").S() ?? "";
-            var password = body.P("password").S() ?? "";
-            if (UserNameProblem(userName) is string problem) return Results.BadRequest(new { message = problem });
-            if (PasswordProblem(password) is string weak) return Results.BadRequest(new { message = weak });
-            var ssn = Lms.Digits(rec.Primary.P("ssn").S());
+            var userName = body.P("userName").S();
+            var password = body.P("password").S();
+            // A prequalification registers the customer without a login; otherwise both are checked.
+            if (userName is not null || password is not null)
+            {
+                if (UserNameProblem(userName ?? "") is string problem) return Results.BadRequest(new { message = problem });
+                if (PasswordProblem(password ?? "") is string weak) return Results.BadRequest(new { message = weak });
+            }
+            var ssn = Lms.Digits(Field(rec, "ssn"));
             var customer = lms.Customers.Values.FirstOrDefault(c => ssn.Length == 9 && Lms.Digits(c.Ssn) == ssn);
             if (customer is { UserName: not null }) return Results.Conflict(new { message = "A login already exists for this customer." });
             customer ??= lms.Customers.GetOrAdd(lms.NewId(), newId => new Customer { Id = newId });
@@ -239,19 +262,21 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
             rec.CustomerId = customer.Id;
             rec.Primary?.Set("CustomerId", customer.Id);
             SyncCustomer(rec);
-            Console.WriteLine($"[register] {userName} is customer {customer.Id} for application {id}");
+            Console.WriteLine($"[register] {userName ?? "(no login)"} is customer {customer.Id} for application {id}");
             return Results.Text(lms.Token(customer));
         }
     });
 });
 app.MapPost("/api/application/{id:guid}/customer/sync", (Guid id) => lms.WithApp(id, rec => { lock (rec) SyncCustomer(rec); return Results.Ok(); }));
 app.MapGet("/api/customerportal/customer/profile", (HttpRequest req) => lms.Caller(req) is Customer c
-    ? Results.Json(new { customerId = c.Id, firstName = c.FirstName, lastName = c.LastName, emailAddress = c.Email, userName = c.UserName, primaryPhone = c.Phone, cards = Array.Empty<object>() })
+    ? Results.Json(new { customerId = c.Id, firstName = c.FirstName, lastName = c.LastName, emailAddress = c.Email, userName = c.UserName, primaryPhone = c.Phone, cards = c.Cards.ToArray() })
+    // A dealer's own profile: a partner user, with no cards.
+    : lms.Claims(req).P("kind").S() == "Dealer" ? Results.Json(new { userName = lms.Claims(req).P("sub").S(), cards = Array.Empty<object>() })
     : Results.Unauthorized());
 app.MapGet("/api/CustomerPortal/Customer/UserName/{username}/IsValidAndAvailable", (string username) => UserNameProblem(username) is null);
-// Access is granted only to the signed-in customer the application belongs to.
-app.MapGet("/api/customerportal/customer/application/{id:guid}/verify", (Guid id, HttpRequest req) =>
-    Results.Json(lms.Caller(req) is Customer c && lms.App(id) is AppRecord rec && rec.CustomerId == c.Id));
+// Access is granted only to the signed-in customer the application belongs to, or the dealer who started it.
+app.MapGet("/api/customerportal/customer/application/{id:guid}/verify", (Guid id, HttpRequest req) => Results.Json(lms.App(id) is AppRecord rec &&
+    (lms.Caller(req) is Customer c ? rec.CustomerId == c.Id : lms.Claims(req).P("kind").S() == "Dealer" && rec.Notes.GetValueOrDefault("dealer") == lms.Claims(req).P("id").S())));
 app.MapGet("/api/customerportal/customer/application/latest", (HttpRequest req) =>
 {
     var caller = lms.Caller(req);
@@ -259,20 +284,22 @@ app.MapGet("/api/customerportal/customer/application/latest", (HttpRequest req) 
     return latest is null ? Results.Text("null", "application/json") : Results.Json(latest.Id);
 });
 app.MapPost("/api/customerportal/customer/application", (HttpRequest req) =>
+    lms.Caller(req) is Customer c ? Results.Json(NewCustomerApp(c).Id) : Results.Unauthorized());
+// A returning customer's new application, with the customer attached.
+AppRecord NewCustomerApp(Customer c, uint storeId = 0)
 {
-    if (lms.Caller(req) is not Customer c) return Results.Unauthorized();
     var rec = new AppRecord
     {
-        Id = Guid.NewGuid(), CustomerId = c.Id,
+        Id = Guid.NewGuid(), CustomerId = c.Id, StoreId = storeId,
         Model = new JsonObject
         {
-            ["PrimaryApplicant"] = new JsonObject { ["CustomerId"] = c.Id, ["FirstName"] = c.FirstName, ["LastName"] = c.LastName, ["EmailAddress"] = c.Email },
+            ["PrimaryApplicant"] = new JsonObject { ["CustomerId"] = c.Id, ["FirstName"] = c.FirstName, ["LastName"] = c.LastName, ["EmailAddress"] = c.Email, ["SSN"] = c.Ssn },
             ["CoBorrowers"] = new JsonArray()
         }
     };
     lms.Apps[rec.Id] = rec;
-    return Results.Json(rec.Id);
-});
+    return rec;
+}
 
 // ---- Consents --------------------------------------------------------------------------------
 app.MapGet("/api/application/{id:guid}/consents/configuration", (Guid id) => lms.WithApp(id, rec => Results.Json(new JsonArray(
@@ -392,10 +419,11 @@ app.MapPost("/api/Communication/VerifyPin", async (HttpRequest req) =>
 app.MapPost("/api/authenticate/handoff/create", async (HttpRequest req) =>
 {
     var body = await Body(req);
-    var caller = lms.Caller(req);
+    // The handoff signs in as the caller: a customer or a dealer, with the caller's own token.
+    var claims = lms.Claims(req);
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
     var bearer = req.Headers.Authorization.ToString() is var a && a.Length > 7 ? a[7..].Trim() : "";
-    lms.Handoffs[token] = new Handoff(caller?.UserName ?? "", caller is null ? "" : bearer, body.P("targetRelativePage").S() ?? "", "Applicant");
+    lms.Handoffs[token] = new Handoff(claims.P("sub").S() ?? "", claims is null ? "" : bearer, body.P("targetRelativePage").S() ?? "", claims.P("kind").S() ?? "Applicant");
     var authority = body.P("expectedReferrerAuthority").S() ?? new Uri(Lms.BaseUrl).Authority;
     return new { handoffUrl = $"http://{authority}/h/{token}", token };
 });
@@ -406,6 +434,46 @@ app.MapGet("/api/authenticate/handoff/{token}", (string token) => lms.Handoffs.T
 app.MapGet("/h/{token}", (string token) => !lms.Handoffs.TryGetValue(token, out var h) ? Page("Handoff", "<p>This link has expired.</p>")
     : h.TargetRelativePage.StartsWith("loan-application", StringComparison.OrdinalIgnoreCase) ? Results.Redirect($"{uiUrl}/h/{token}")
     : Results.Redirect($"/portal/{h.TargetRelativePage.TrimStart('/')}"));
+
+// ---- Retail portal: a dealer starts an application for a customer and may text them its link ----
+var retail = company["retailPortal"]!;
+// Stand-in for the retail portal's "new application" for one of the lender's customers (?customer=, by
+// default the first): starts it and signs the dealer user in to it through a handoff.
+app.MapGet("/retailportal/apply", (uint? customer) =>
+{
+    if (!lms.Customers.TryGetValue(customer ?? lms.Customers.Keys.Min(), out var c)) return Page("Retail portal", "<p>Unknown customer.</p>");
+    var rec = NewCustomerApp(c, (uint)retail["locations"]![0].P("identifiedStoreId").I()!);
+    var dealer = new Customer { Id = (uint)retail["user"].P("id").I()!, UserName = retail["user"].P("userName").S() };
+    rec.Notes["dealer"] = dealer.Id.ToString();
+    var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+    lms.Handoffs[token] = new Handoff(dealer.UserName!, lms.Token(dealer, "Dealer"), $"loan-application/{rec.Id}/1", "Dealer");
+    return Results.Redirect($"{uiUrl}/h/{token}");
+});
+IResult ForDealer(HttpRequest req, Func<IResult> answer) =>
+    lms.Claims(req).P("kind").S() == "Dealer" ? answer() : Results.Unauthorized();
+app.MapGet("/api/RetailPortal/User/{userId}/locations", (HttpRequest req) =>
+    ForDealer(req, () => Results.Json(new { count = retail["locations"]!.AsArray().Count, items = retail["locations"] })));
+app.MapGet("/api/RetailPortal/Partner", (HttpRequest req) =>
+    ForDealer(req, () => Results.Json(new { count = 1, items = new JsonArray(retail["partner"]!.DeepClone()) })));
+app.MapGet("/api/RetailPortal/Application/{id:guid}", (Guid id, HttpRequest req) => ForDealer(req, () => lms.WithApp(id, rec =>
+{
+    var p = rec.Primary;
+    return Results.Json(new
+    {
+        applicationGuid = rec.Id, customerFullName = $"{p.P("firstName").S()} {p.P("lastName").S()}", emailAddress = p.P("emailAddress").S(),
+        locationId = retail["locations"]![0].P("locationId").I(), locationName = retail["locations"]![0].P("name").S(),
+        customerPortalAccessUri = $"/applications/{rec.Id}", isError = false
+    });
+})));
+app.MapPost("/api/Communication/TextApplicationLink", async (HttpRequest req) =>
+{
+    var body = await Body(req);
+    if (lms.Claims(req).P("kind").S() != "Dealer") return Results.Unauthorized();
+    var phone = Lms.Digits(body.P("phoneNumber").S());
+    if (phone.Length != 10) return Results.Json(new { result = false, errorCode = 1, errorMessage = "A 10-digit phone number is required." });
+    Console.WriteLine($"[sms to {phone}] {body.P("message").S()}");
+    return Results.Json(new { result = true, errorCode = 0 });
+});
 
 // ---- Vehicles, BlackBook, vehicle photos ---------------------------------------------------
 app.MapGet("/api/application/{id:guid}/customer/GetCustomerVehicles", (Guid id) =>
@@ -445,10 +513,12 @@ app.MapPost("/api/application/{id:guid}/customer/SaveCustomerVehicles/{storeId}"
         return Results.Json(saved);
     });
 });
+// BlackBook stand-in: a VIN starting with one of data/blackbook.json's prefixes gets its names, years and
+// value (less for commercial use) with a mileage adjustment table; any other VIN is not found (null).
 app.MapGet("/api/appraisal/BlackBookSOAP/BlackBookLookup", (string? vin, string? type) =>
 {
     var match = lms.BlackBook.FirstOrDefault(b => vin is not null && vin.StartsWith(b.P("vin").S()!, StringComparison.OrdinalIgnoreCase));
-    if (match is null) return Results.Json(new { vehicleMileages = Array.Empty<object>(), makes = Array.Empty<string>(), models = Array.Empty<string>(), years = new[] { 0 }, estimatedValue = 0m });
+    if (match is null) return Results.Text("null", "application/json");
     var value = match.P("value").D()!.Value * (type is "Commercial" or "6" ? 0.9m : 1m);
     string Pct(decimal p) => Math.Round(value * p).ToString();
     return Results.Json(new
@@ -485,6 +555,7 @@ app.MapPost("/api/application/{id:guid}/documents/UpdateVehiclePhotoStatus/{phot
     Results.Json(lms.Photos.TryGetValue(photoId, out var p) && p.AppId == id && lms.Photos.TryUpdate(photoId, p with { IsActive = isActive }, p)));
 
 app.MapOffers(lms);
+app.MapCards(lms);
 
 app.Run(Lms.BaseUrl);
 
@@ -496,15 +567,19 @@ Customer? CustomerOf(AppRecord rec) => rec.CustomerId is uint c && lms.Customers
 JsonNode? PrimaryAddress(AppRecord rec) => rec.Primary.P("addresses") is JsonArray list
     ? list.FirstOrDefault(a => a.P("isPrimary").B() == true) ?? list.FirstOrDefault() : null;
 
+// A primary applicant's detail, or the one given in its prequalification.
+string? Field(AppRecord rec, string name) =>
+    rec.Primary.P(name).S() is { Length: > 0 } value ? value : rec.Primary.P("preQualification").P(name).S();
+
 // Copies the applicant's details on the application to the customer it belongs to.
 void SyncCustomer(AppRecord rec)
 {
     if (CustomerOf(rec) is not Customer c) return;
     var p = rec.Primary;
-    c.FirstName = p.P("firstName").S() ?? c.FirstName;
-    c.LastName = p.P("lastName").S() ?? c.LastName;
-    c.Email = p.P("emailAddress").S() ?? c.Email;
-    c.Ssn = Lms.Digits(p.P("ssn").S()) is { Length: 9 } ssn ? ssn : c.Ssn;
+    c.FirstName = Field(rec, "firstName") ?? c.FirstName;
+    c.LastName = Field(rec, "lastName") ?? c.LastName;
+    c.Email = Field(rec, "emailAddress") ?? c.Email;
+    c.Ssn = Lms.Digits(Field(rec, "ssn")) is { Length: 9 } ssn ? ssn : c.Ssn;
     var phones = p.P("phoneNumbers") as JsonArray;
     c.Phone = Lms.Digits((phones?.FirstOrDefault(n => n.P("isPrimary").B() == true) ?? phones?.FirstOrDefault()).P("number").S()) is { Length: > 0 } phone ? phone : c.Phone;
 }

@@ -117,6 +117,9 @@ public class EntryPointTests
         app.Find("#loan-app-link-section-form button[type=submit]").Click();
 
         app.WaitForAssertion(() => Assert.Equal("http://retail.test/home", Nav(ctx).Uri));
+        // The answer is saved with the application, so it outlasts a reload (the consents' signing page).
+        ctx.Http.ShouldHaveCalled($"{Api}/application/v2/{Id}").WithVerb(HttpMethod.Post)
+            .WithRequestBody("*\"LoanApplicationLink\":{\"LoanApplicationLink\":true}*");
         ctx.Http.ShouldHaveCalled(Api + "/Communication/TextApplicationLink").WithVerb(HttpMethod.Post).With(call =>
             call.RequestBody.Contains("\"PhoneNumber\":\"2145550100\"") && call.RequestBody.Contains("complete your Harbor Auto Sales loan application")
             && call.RequestBody.Contains($"/applications/{Id}") && call.RequestBody.Contains("Call (555) 010-4040"));

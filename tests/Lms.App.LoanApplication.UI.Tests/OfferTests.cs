@@ -64,7 +64,8 @@ public class OfferTests
     [InlineData(49, false)]
     [InlineData(2501, false)]
     [InlineData(50, true)]
-    public async Task A_line_of_credit_draw_must_lie_between_the_minimum_draw_and_the_loan_amount(decimal draw, bool valid)
+    [InlineData(null, true)]
+    public async Task A_line_of_credit_draw_must_lie_between_the_minimum_draw_and_the_loan_amount_unless_none_is_taken(int? draw, bool valid)
     {
         using var ctx = new TestApp();
         var app = await OpenTheOffers(ctx);
@@ -74,28 +75,15 @@ public class OfferTests
         app.Find("#autopay-checkbox").Change(true);
 
         // The draw box keeps a typed draw within these bounds, so only the service can set one outside them.
-        ctx.Services.GetRequiredService<OffersService>().SetDrawAmount(draw);
+        if (draw is null)
+            app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox").Change(true);
+        else
+            ctx.Services.GetRequiredService<OffersService>().SetDrawAmount(draw.Value);
 
         AssertSubmitsOnlyIfValid(ctx, app, valid, "The draw amount is not valid");
         if (!valid) return;
         var sent = Submitted(ctx.Http);
-        Assert.Equal((21u, 2500m, 50m), (sent.LoanModelId, sent.LoanAmount, sent.DrawAmount));
-    }
-
-    [Fact]
-    public async Task A_line_of_credit_without_a_draw_is_submitted_with_no_draw()
-    {
-        using var ctx = new TestApp();
-        var app = await OpenTheOffers(ctx);
-        Click(app, "button", "Decline protection");
-        Click(app, "button.loan-selection-btn", "Line of Credit");
-        app.WaitForAssertion(() => app.Find("#draw-amount-textbox"));
-        app.Find("#autopay-checkbox").Change(true);
-        app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox").Change(true);
-
-        AssertSubmitsOnlyIfValid(ctx, app, true, "The draw amount is not valid");
-        var sent = Submitted(ctx.Http);
-        Assert.Equal((21u, 2500m, 0m), (sent.LoanModelId, sent.LoanAmount, sent.DrawAmount ?? 0));
+        Assert.Equal((21u, 2500m, draw ?? 0m), (sent.LoanModelId, sent.LoanAmount, sent.DrawAmount ?? 0m));
     }
 
     [Fact]

@@ -98,3 +98,89 @@ window.createPatternMask = function (elementId, dotNetRef, pattern) {
         dispose: () => input.removeEventListener("input", onInput)
     };
 };
+
+// ---- Card processors and bank forms ----------------------------------------------------------
+// The processors' forms hand what they post to the card component on the page (setCardComponent)
+// through its Save and Close methods; the Finix bank form answers BankSection.FinixBankActions.
+let cardComponent = null;
+let cardListener = null;
+window.setCardComponent = function (component) { cardComponent = component; };
+
+// Addresses of processor scripts and pages, from appsettings.json, else the processor's own.
+let appSettings = null;
+function appSetting(name, fallback) {
+    appSettings = appSettings || fetch("appsettings.json").then(r => r.json()).catch(() => ({}));
+    return appSettings.then(settings => settings[name] || fallback);
+}
+
+// Passes the messages of the iframe that is (or is inside) the element to the card component:
+// "close", or the processor's answer as JSON text.
+function listenToFrame(id) {
+    window.removeEventListener("message", cardListener);
+    cardListener = event => {
+        const element = document.getElementById(id);
+        const frame = element && (element.tagName === "IFRAME" ? element : element.querySelector("iframe"));
+        if (!frame || event.source !== frame.contentWindow || !cardComponent) return;
+        if (event.data === "close") cardComponent.invokeMethodAsync("Close");
+        else cardComponent.invokeMethodAsync("Save", event.data);
+    };
+    window.addEventListener("message", cardListener);
+}
+
+function openFrame(id, src) {
+    const frame = document.createElement("iframe");
+    frame.src = src;
+    frame.style.cssText = "width: 100%; height: 32rem; border: 0;";
+    document.getElementById(id).replaceChildren(frame);
+}
+
+window.loadRepayIframeListener = () => listenToFrame("repay-iframe");
+window.omniaPayListener = () => listenToFrame("omniapay-iframe");
+window.resetVariables = function () {
+    window.removeEventListener("message", cardListener);
+    cardListener = null;
+};
+
+// The Tunl answer (JSON text) names the form's address.
+window.setTunlVariables = function (json) {
+    openFrame("tunl-iframe-container", JSON.parse(json).IframeUrl);
+    listenToFrame("tunl-iframe-container");
+};
+
+window.configurePaylianceIframe = function (config) {
+    const { sourceUrl, containerId, ...header } = config;
+    openFrame(containerId, sourceUrl + "form?" + new URLSearchParams(header));
+    listenToFrame(containerId);
+};
+
+// PlugNPay's page returns to responseUrl in the top window.
+window.loadPlugNPayIframe = async function (token, username, responseUrl) {
+    const page = await appSetting("PlugNPayFormUrl", "https://pay1.plugnpay.com/pay/");
+    openFrame("plugnpay-iframe-container", page + "?" + new URLSearchParams({ "publisher-name": username, "order-id": token, "success-link": responseUrl }));
+};
+
+// Draws the Finix form and its submit button in the element; done gets (error, token).
+async function mountFinix(holder, kind, environment, applicationId, done) {
+    await loadJs(await appSetting("FinixScriptUrl", "https://js.finix.com/v/1/finix.js"));
+    holder.innerHTML = '<div id="finix-form-container"></div><button type="button" id="finix-submit-button" class="btn btn-primary">Save</button><div class="error"></div>';
+    const form = Finix[kind]("finix-form-container");
+    holder.querySelector("#finix-submit-button").onclick = () => form.submit(environment, applicationId, done);
+}
+
+// sandbox is the processor's "Sandbox" setting ({ settingName, value }).
+window.setFinixIframe = function (sandbox, applicationId) {
+    const holder = document.getElementById("finix-iframe-container");
+    mountFinix(holder, "CardTokenForm", String(sandbox.value).toLowerCase() === "true" ? "sandbox" : "live", applicationId, (error, token) => {
+        if (error) holder.querySelector(".error").textContent = error._embedded.errors[0].message;
+        else cardComponent.invokeMethodAsync("Save", JSON.stringify(token));
+    });
+};
+
+// Runs after every render of the bank section: the form is drawn once, or again when reset.
+window.setFinixBankIframe = function (environment, applicationId, lang, reset) {
+    const holder = document.getElementById("omniaPayBankIframeDiv");
+    if (!holder || (holder.dataset.finix && !reset)) return;
+    holder.dataset.finix = applicationId;
+    mountFinix(holder, "BankTokenForm", environment, applicationId, (error, token) =>
+        DotNet.invokeMethodAsync("Zenlaria.Lms.App.LoanApplication.UI", "FinixBankActions", JSON.stringify(error || token)));
+};

@@ -37,6 +37,11 @@ public class LoanApplicationLinkSectionMapper
 		return configuration;
     }
 
+	public void MapToApplication(ApplicationModel application, LoanApplicationLinkSectionData? data)
+	{
+		application.LoanApplicationLink = new LoanApplicationLinkModel { LoanApplicationLink = data?.LoanApplicationLink };
+	}
+
 	public LoanApplicationLinkSectionData MapToSection(ApplicationModel application)
 	{
 		// A null application or missing link record gives null, which shows the question

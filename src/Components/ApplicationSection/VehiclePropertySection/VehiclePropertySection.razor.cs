@@ -387,6 +387,7 @@ public partial class VehiclePropertySection
         // exist in vehicles.
         this.data = this.vehicles.FirstOrDefault(x => x.TempId == vehicleData.TempId).Clone();
         this.data.Vin = (data.Vin ?? string.Empty).Trim();
+        this.isChecked = this.data.Exempt == true;
         this.saveButtonTitle = this.VehiclePropertyStrings["Update"];
         this.isFormVisible = true;
 
@@ -545,6 +546,7 @@ public partial class VehiclePropertySection
         this.photoUploadMessage = null;
         // A fresh TempId makes the save append a new vehicle.
         this.data = new VehiclePropertySectionData { TempId = Guid.NewGuid() };
+        this.isChecked = false;
         this.saveButtonTitle = this.VehiclePropertyStrings["AddThisVehicle"];
         this.showEditVehicleSubmitButton = true;
         this.isFormVisible = true;

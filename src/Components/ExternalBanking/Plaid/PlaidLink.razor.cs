@@ -24,6 +24,8 @@ public class PlaidLink : ComponentBase
     private IJSRuntime JS { get; set; } = null!;
     [Inject]
     private Logger<PlaidLink> Logger { get; set; } = null!;
+    [Inject]
+    private IConfiguration Configuration { get; set; } = null!;
 
     private bool isRendered;
     private bool isConnected;
@@ -48,11 +50,11 @@ public class PlaidLink : ComponentBase
                 StateHasChanged();
 
                 // load the plaid LINK library
-                await JS.InvokeVoidAsync("loadJs", "https://cdn.plaid.com/link/v2/stable/link-initialize.js");
+                await JS.InvokeVoidAsync("loadJs", Configuration["PlaidLinkScriptUrl"] ?? "https://cdn.plaid.com/link/v2/stable/link-initialize.js");
 
                 // The module must be imported before LaunchPlaidLink runs, since InvokeLinkJSAsync
                 // uses plaidModule without a null check.
-                plaidModule = await JS.InvokeAsync<IJSObjectReference>("import", "./Components/ExternalBanking/Plaid/PlaidLink.razor.js");
+                plaidModule = await JS.InvokeAsync<IJSObjectReference>("import", "./js/PlaidLink.js");
             }
         }
         catch (Exception ex)
