@@ -20,6 +20,8 @@ var lms = app.Services.GetRequiredService<Lms>();
 var uiUrl = app.Configuration["UiUrl"] ?? "http://localhost:5000";
 var company = lms.Company;
 var configuration = BuildConfiguration(lms.Configuration);
+// An OmniaPay company (CardProcessor=omniapay) also takes bank accounts through the Finix form.
+configuration["isOmniaPayAch"] = configuration["isOmniaPayAch"].B() == true || app.Configuration["CardProcessor"] == "omniapay";
 string[] sectionNames = ["Unknown", "General", "Address", "Income", "Bank", "Identification", "Supplemental", "LoanRequest",
     "ConsentsDisclosures", "SelectStoreLocation", "PersonalPropertyInformation", "VehiclePropertyInformation", "PreQualification", "LoanApplicationLink"];
 
