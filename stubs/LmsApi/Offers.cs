@@ -416,9 +416,11 @@ public static class Offers
                 message = "<p style=\"color:#b00\">Type your full name exactly as it appears on the application.</p>";
             }
             var amount = sub["request"].P("loanAmount").D() ?? 0;
+            // A line of credit without a draw owes nothing yet: no draw fee, no payment.
+            var drawn = (sub["request"].P("drawAmount").D() ?? 0) > 0;
             var rows = ClassOf(m) == 4
-                ? new[] { ("Credit limit", Money(amount)), ("Draw", Money(sub["request"].P("drawAmount").D() ?? 0)), ("Draw fee", Money(v["feesAmount"].D() ?? 0)),
-                    ("Interest rate", $"{v["apr"].D():0.000}%"), ("Minimum payment", Money(v["paymentAmount"].D() ?? 0)), ("First payment due", $"{When(v["firstDueDate"]):MM/dd/yyyy}") }
+                ? new[] { ("Credit limit", Money(amount)), ("Draw", Money(sub["request"].P("drawAmount").D() ?? 0)), ("Draw fee", Money(drawn ? v["feesAmount"].D() ?? 0 : 0)),
+                    ("Interest rate", $"{v["apr"].D():0.000}%"), ("Minimum payment", Money(drawn ? v["paymentAmount"].D() ?? 0 : 0)), ("First payment due", $"{When(v["firstDueDate"]):MM/dd/yyyy}") }
                 : [("Amount financed", Money(sub["financed"].D() ?? amount)), ("Finance charge", Money((v["totalOfPayments"].D() ?? 0) - (sub["financed"].D() ?? amount))),
                     ("Total of payments", Money(v["totalOfPayments"].D() ?? 0)), ("Annual percentage rate", $"{v["apr"].D():0.000}%"),
                     ("Payment schedule", $"{v["numberOfPayments"].I()} {v["payFrequencyWording"].S()} payment(s) of {Money(v["paymentAmount"].D() ?? 0)}, the first on {When(v["firstDueDate"]):MM/dd/yyyy}")];
