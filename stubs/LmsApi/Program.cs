@@ -166,7 +166,7 @@ app.MapGet("/api/application/GetApplicationStatus/{id:guid}", (Guid id) => lms.W
 // applicant signs the consents.
 app.MapGet("/api/application/{id:guid}/configuration", (Guid id, HttpRequest req) => lms.WithApp(id, rec =>
 {
-    if (lms.Claims(req).P("kind").S() != "Dealer") return Results.Json(configuration);
+    if (!IsDealer(req)) return Results.Json(configuration);
     var forDealer = configuration.DeepClone();
     foreach (var section in forDealer["applicationSectionConfigurationModels"]!.AsArray().Where(s => s.P("section").S() is "LoanApplicationLink" or "ConsentsDisclosures"))
         section!["isVisible"] = section.P("section").S() == "LoanApplicationLink";
@@ -273,12 +273,12 @@ app.MapPost("/api/application/{id:guid}/customer/sync", (Guid id) => lms.WithApp
 app.MapGet("/api/customerportal/customer/profile", (HttpRequest req) => lms.Caller(req) is Customer c
     ? Results.Json(new { customerId = c.Id, firstName = c.FirstName, lastName = c.LastName, emailAddress = c.Email, userName = c.UserName, primaryPhone = c.Phone, cards = c.Cards.ToArray() })
     // A dealer's own profile: a partner user, with no cards.
-    : lms.Claims(req).P("kind").S() == "Dealer" ? Results.Json(new { userName = lms.Claims(req).P("sub").S(), cards = Array.Empty<object>() })
+    : IsDealer(req) ? Results.Json(new { userName = lms.Claims(req).P("sub").S(), cards = Array.Empty<object>() })
     : Results.Unauthorized());
 app.MapGet("/api/CustomerPortal/Customer/UserName/{username}/IsValidAndAvailable", (string username) => UserNameProblem(username) is null);
 // Access is granted only to the signed-in customer the application belongs to, or the dealer who started it.
 app.MapGet("/api/customerportal/customer/application/{id:guid}/verify", (Guid id, HttpRequest req) => Results.Json(lms.App(id) is AppRecord rec &&
-    (lms.Caller(req) is Customer c ? rec.CustomerId == c.Id : lms.Claims(req).P("kind").S() == "Dealer" && rec.Notes.GetValueOrDefault("dealer") == lms.Claims(req).P("id").S())));
+    (lms.Caller(req) is Customer c ? rec.CustomerId == c.Id : IsDealer(req) && rec.Notes.GetValueOrDefault("dealer") == lms.Claims(req).P("id").S())));
 app.MapGet("/api/customerportal/customer/application/latest", (HttpRequest req) =>
 {
     var caller = lms.Caller(req);
@@ -423,9 +423,8 @@ app.MapPost("/api/authenticate/handoff/create", async (HttpRequest req) =>
     var body = await Body(req);
     // The handoff signs in as the caller: a customer or a dealer, with the caller's own token.
     var claims = lms.Claims(req);
-    var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
     var bearer = req.Headers.Authorization.ToString() is var a && a.Length > 7 ? a[7..].Trim() : "";
-    lms.Handoffs[token] = new Handoff(claims.P("sub").S() ?? "", claims is null ? "" : bearer, body.P("targetRelativePage").S() ?? "", claims.P("kind").S() ?? "Applicant");
+    var token = lms.AddHandoff(new Handoff(claims.P("sub").S() ?? "", claims is null ? "" : bearer, body.P("targetRelativePage").S() ?? "", claims.P("kind").S() ?? "Applicant"));
     var authority = body.P("expectedReferrerAuthority").S() ?? new Uri(Lms.BaseUrl).Authority;
     return new { handoffUrl = $"http://{authority}/h/{token}", token };
 });
@@ -447,12 +446,10 @@ app.MapGet("/retailportal/apply", (uint? customer) =>
     var rec = NewCustomerApp(c, (uint)retail["locations"]![0].P("identifiedStoreId").I()!);
     var dealer = new Customer { Id = (uint)retail["user"].P("id").I()!, UserName = retail["user"].P("userName").S() };
     rec.Notes["dealer"] = dealer.Id.ToString();
-    var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-    lms.Handoffs[token] = new Handoff(dealer.UserName!, lms.Token(dealer, "Dealer"), $"loan-application/{rec.Id}/1", "Dealer");
+    var token = lms.AddHandoff(new Handoff(dealer.UserName!, lms.Token(dealer, "Dealer"), $"loan-application/{rec.Id}/1", "Dealer"));
     return Results.Redirect($"{uiUrl}/h/{token}");
 });
-IResult ForDealer(HttpRequest req, Func<IResult> answer) =>
-    lms.Claims(req).P("kind").S() == "Dealer" ? answer() : Results.Unauthorized();
+IResult ForDealer(HttpRequest req, Func<IResult> answer) => IsDealer(req) ? answer() : Results.Unauthorized();
 app.MapGet("/api/RetailPortal/User/{userId}/locations", (HttpRequest req) =>
     ForDealer(req, () => Results.Json(new { count = retail["locations"]!.AsArray().Count, items = retail["locations"] })));
 app.MapGet("/api/RetailPortal/Partner", (HttpRequest req) =>
@@ -470,7 +467,7 @@ app.MapGet("/api/RetailPortal/Application/{id:guid}", (Guid id, HttpRequest req)
 app.MapPost("/api/Communication/TextApplicationLink", async (HttpRequest req) =>
 {
     var body = await Body(req);
-    if (lms.Claims(req).P("kind").S() != "Dealer") return Results.Unauthorized();
+    if (!IsDealer(req)) return Results.Unauthorized();
     var phone = Lms.Digits(body.P("phoneNumber").S());
     if (phone.Length != 10) return Results.Json(new { result = false, errorCode = 1, errorMessage = "A 10-digit phone number is required." });
     Console.WriteLine($"[sms to {phone}] {body.P("message").S()}");
@@ -568,6 +565,9 @@ Customer? CustomerOf(AppRecord rec) => rec.CustomerId is uint c && lms.Customers
 
 JsonNode? PrimaryAddress(AppRecord rec) => rec.Primary.P("addresses") is JsonArray list
     ? list.FirstOrDefault(a => a.P("isPrimary").B() == true) ?? list.FirstOrDefault() : null;
+
+// Whether a retail portal dealer's valid token signs the request.
+bool IsDealer(HttpRequest req) => lms.Claims(req).P("kind").S() == "Dealer";
 
 // A primary applicant's detail, or the one given in its prequalification.
 string? Field(AppRecord rec, string name) =>
