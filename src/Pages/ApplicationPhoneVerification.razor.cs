@@ -49,7 +49,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
             }
             else
             {
-                confirmationMessage = MiscStrings["code_not_valid"];
+                confirmationMessage = MiscStrings["code_not_valid", verificationCode, PhoneNumber];
             }
 
         }

@@ -40,7 +40,10 @@ public class PreQualificationTests
         if (destination.Contains("general"))
             ctx.Http.ShouldHaveCalled($"{Api}/application/{Id}/customer/register");
         else
+        {
             ctx.Http.ShouldNotHaveCalled($"{Api}/application/{Id}/customer/register");
+            app.WaitForAssertion(() => Assert.Contains("<b>Hey Lena!</b>", app.Markup));
+        }
     }
 
     [Fact]
@@ -57,7 +60,8 @@ public class PreQualificationTests
 
         page.Find("#verify-code").Input("111111");
         page.FindAll("button").Single(button => button.TextContent == "Confirm").Click();
-        page.WaitForAssertion(() => Assert.Contains("not valid", page.Find(".validation-message").TextContent));
+        page.WaitForAssertion(() => Assert.Equal("Code 111111 is not valid. You can attempt to verify your phone number 2145550100",
+            page.Find(".validation-message").TextContent));
         Assert.EndsWith("/phone-verify/2145550100/12", Nav(ctx).Uri);
 
         page.Find("#verify-code").Input("246810");
@@ -104,6 +108,7 @@ public class PreQualificationTests
         http.ForCallsTo($"{Api}/application/{Id}/consents/configuration").RespondWithJson(Array.Empty<object>());
         http.ForCallsTo($"{Api}/application/{Id}/preQualInitialSubmit").RespondWithJson(new { isError = false, isApproved = true });
         http.ForCallsTo($"{Api}/application/{Id}/customer/register").RespondWith("token");
+        http.ForCallsTo($"{Api}/company/configuration/support/{Id}/all").RespondWithJson(new { Phone = "5550102030" });
         http.ForCallsTo(Api + "/System/GetFeatureFlag/*").RespondWithJson(true);
         http.ForCallsTo(Api + "/options/classes/*").RespondWithJson(new[] { new { OptionItemId = 1, Item = "Mobile" } });
         http.ForCallsTo(Api + "/system/states").RespondWithJson(new { Items = new[] { new { stateId = 44, abbrev = "TX", state = "Texas" } } });

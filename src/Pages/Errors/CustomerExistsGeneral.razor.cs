@@ -60,8 +60,8 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                 }
                 else
                 {
-                    // Example: "Hey" localized as "Hey" and NamePrompt "Ann" give "Hey Ann!".
-                    salutation = MiscStrings["Hey"]! + " " + NamePrompt + "!"; 
+                    // Example: "Hey {0}!" and NamePrompt "Ann" give "Hey Ann!".
+                    salutation = MiscStrings["Hey", NamePrompt]; 
                 }
 
                 // Phone and email are each tested with IsNullOrWhiteSpace, so a value of only

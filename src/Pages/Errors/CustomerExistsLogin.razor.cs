@@ -99,7 +99,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                 }
                 else
                 {
-                    salutation = MiscStrings["Hey"]! + " " + NamePrompt + "!";
+                    salutation = MiscStrings["Hey", NamePrompt];
                 }
                 
                 var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId, CancellationToken.None);
@@ -168,10 +168,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
             builder.OpenElement(3, "b");
             // The greeting is rendered every time, with no empty check. The salutation field is
             // not used here.
-            builder.AddContent(4, MiscStrings["Hey"].Value);
-            builder.AddContent(5, " ");
-            builder.AddContent(6, NamePrompt);
-            builder.AddContent(7, "!");
+            builder.AddContent(4, MiscStrings["Hey", NamePrompt].Value);
             builder.CloseElement();
             builder.AddMarkupContent(8, "\r\n        ");
             builder.OpenElement(9, "p");

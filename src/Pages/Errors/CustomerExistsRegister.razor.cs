@@ -59,7 +59,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
                 {
                     // Example: NamePrompt "Ann" gives "Hey Ann!". Rendering builds its own
                     // greeting, so this field is not read there.
-                    salutation = MiscStrings["Hey"]! + " " + NamePrompt + "!";
+                    salutation = MiscStrings["Hey", NamePrompt];
                 }
 
                 var config = await CompanyConfigurationProvider.GetCompanySupportConfiguration(ApplicationId, CancellationToken.None);
@@ -97,10 +97,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages.Errors
             builder.AddAttribute(1, "class", "container");
             builder.OpenElement(2, "p");
             builder.OpenElement(3, "b");
-            builder.AddContent(4, MiscStrings["Hey"].Value);
-            builder.AddContent(5, " ");
-            builder.AddContent(6, NamePrompt);
-            builder.AddContent(7, "!");
+            builder.AddContent(4, MiscStrings["Hey", NamePrompt].Value);
             builder.CloseElement();
             builder.AddMarkupContent(8, "\r\n\t\t");
             builder.OpenElement(9, "p");

@@ -186,6 +186,8 @@ public class GeneralSectionComponent : ComponentBase
             await LoanApplicationService.Register (Application, CancellationToken.None);
         else {    // don't make a call if this is a coborrower
             customerExists = await LoanApplicationService.CheckCustomerExists (Application.ApplicationId, CancellationToken.None);
+            // A prompt page replaces the move on to the next section.
+            applicationSectionDetails.CancelNavigation = customerExists.Action != CustomerExistsAction.Continue;
 
             #if DEBUG
             Console.WriteLine ($"GeneralSectionComponent.razor._OnAfterApplicationUpdated: Action to take  => Value: {customerExists.Action.ToString()}");
@@ -245,7 +247,6 @@ public class GeneralSectionComponent : ComponentBase
             var field = FieldIdentifier.Create(() => Data.PrimaryPhoneNumber);
             await ValidationContext.ValidateField(field);
         }
-        Data.IsPhoneNumberVerified = false;
     }
 
     private async Task HandlePhoneVerifiedInSession()
