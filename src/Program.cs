@@ -1,5 +1,6 @@
 using System.Globalization;
 using Flurl.Http;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Zenlaria.App.Components.Instrumentation;
@@ -41,21 +42,36 @@ namespace Zenlaria.Lms.App.LoanApplication.UI
 
             var host = builder.Build();
 
-            // The header's language buttons store the culture and reload; it is applied here. A
-            // first visit stores US English, which the pages read back from storage.
-            var appJavascript = host.Services.GetRequiredService<AppJavascript>();
+            await ApplyCulture(host.Services);
+
+            // App reads SessionContext.RelatedProducts on its first render.
+            await host.Services.GetRequiredService<SessionContext>().Prepare();
+            await host.RunAsync();
+        }
+
+        /// <summary>
+        /// The header's language buttons store the culture and reload; it is applied here. A first
+        /// visit stores US English, which the pages read back from storage. An address with
+        /// ForceLanguage=English stores English and the flag first, so its first load is already in
+        /// English, and the header, which reads the flag on its first render, stays hidden.
+        /// </summary>
+        public static async Task ApplyCulture(IServiceProvider services)
+        {
+            var appJavascript = services.GetRequiredService<AppJavascript>();
             var culture = await appJavascript.GetCulture();
-            if (string.IsNullOrEmpty(culture))
+            if (services.GetRequiredService<NavigationManager>().Uri.Contains("ForceLanguage=English"))
+            {
+                culture = "en-US";
+                await appJavascript.SetCulture(culture);
+                await appJavascript.SetForceLanguage("English");
+            }
+            else if (string.IsNullOrEmpty(culture))
             {
                 culture = "en-US";
                 await appJavascript.SetCulture(culture);
             }
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture);
             CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture);
-
-            // App reads SessionContext.RelatedProducts on its first render.
-            await host.Services.GetRequiredService<SessionContext>().Prepare();
-            await host.RunAsync();
         }
 
         /// <summary>

@@ -162,13 +162,13 @@ public class LoanApplicationService
 					coBorrowerApplicationModelV1 = await this.loanApplicationProvider.GetApplication(applicationId, cancellation);
 					break;
 				// Version 2 is converted to the version 1 shape so every section mapper handles
-				// one model type. The converter runs twice to give the co-borrower its own copy,
-				// for the same reason as above.
+				// one model type. The stored co-borrower, if any, becomes the co-borrower's copy;
+				// without one the copy starts empty.
 				case 2:
 					applicationModelV2 = await this.loanApplicationProvider.GetApplicationV2(applicationId, cancellation);
 
 					applicationModelV1 = new global::ConvertApp.AppModel2_to_AppModel1(applicationModelV2).ConvertedApplicationV1Model;
-					coBorrowerApplicationModelV1 = new ConvertApp.AppModel2_to_AppModel1(applicationModelV2).ConvertedApplicationV1Model;
+					coBorrowerApplicationModelV1 = new ConvertApp.AppModel2_to_AppModel1(applicationModelV2).CoBorrower ?? coBorrowerApplicationModelV1;
 					break;
 				default:
 					break;

@@ -47,8 +47,7 @@ public class NewLoanApplication : ComponentBase
 				},
 			};
 
-		// Only this V2 model goes to the server; the V1 model, including the phone number, is
-		// built but never sent.
+		// Only this V2 model goes to the server; the V1 model is built but never sent.
 		var applicationV2 =
 			new ApplicationModelV2
 			{
@@ -61,7 +60,7 @@ public class NewLoanApplication : ComponentBase
 
 		if (!string.IsNullOrEmpty(PhoneNumber))
 		{
-			initialApplicationV1.Applicant.PhoneNumbers = new List<PhoneNumberModel>
+			applicationV2.PrimaryApplicant.PhoneNumbers = new List<PhoneNumberModel>
 			{
 				new PhoneNumberModel { IsPrimary = true, Number = PhoneNumber },
 			};

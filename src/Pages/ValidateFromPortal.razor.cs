@@ -76,9 +76,9 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
         {
             var applicationId = await OpenNewApplication();
             // Both routes lead here. A missing section defaults to 1, and the cast assumes the
-            // number maps to an ApplicationSectionType value.
+            // number maps to an ApplicationStartSection value.
             StartSection ??= 1;
-            Navigation.OpenApplication(applicationId, (ApplicationSectionType)StartSection);
+            Navigation.OpenApplication(applicationId, (ApplicationStartSection)StartSection);
 
             await base.OnInitializedAsync();
         }

@@ -788,6 +788,8 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
         public async Task<LoanValues> UpdateLoanDetails()
         {
             await GetLoanValues();
+            // The ancillary offer is priced from the estimate, so it follows the new amount.
+            await GetAncillaryProductOffer();
 
             // Refinance loan and loan amount is updated, re-calculate cash to customer.
             if (refinanceLoanId.HasValue)

@@ -81,6 +81,20 @@ public class EntryPointTests
     }
 
     [Fact]
+    public async Task A_new_application_from_the_portal_opens_at_its_start_section_pre_qualification()
+    {
+        using var ctx = new TestApp();
+        AnswerTheLandingPages(ctx.Http);
+        ctx.Http.ForCallsTo(Api + "/customerportal/customer/application").WithVerb(HttpMethod.Post).RespondWithJson(Guid.Parse(Id));
+        await ctx.Start("/validate-from-portal/new/12");
+
+        var app = ctx.Render<App>();
+
+        app.WaitForAssertion(() => Assert.Equal($"http://localhost/loan-application/{Id}/12#prequalification", Nav(ctx).Uri));
+        app.WaitForElement("#prequal-first-name");
+    }
+
+    [Fact]
     public async Task A_dealer_who_answers_Yes_texts_the_applicant_the_link_and_returns_to_the_retail_portal()
     {
         using var ctx = new TestApp();

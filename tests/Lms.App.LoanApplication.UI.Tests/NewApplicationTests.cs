@@ -22,13 +22,14 @@ public class NewApplicationTests
         using var ctx = new TestApp();
         AnswerTheBackEnd(ctx.Http);
         var nav = ctx.Services.GetRequiredService<NavigationManager>();
-        await ctx.Start("/loan-application/new?firstname=Ann&lastname=Lee");
+        await ctx.Start("/loan-application/new?firstname=Ann&lastname=Lee&phone=2145550147");
 
         var app = ctx.Render<App>();
 
         app.WaitForAssertion(() => Assert.Equal($"http://localhost/loan-application/{Id}/1#general", nav.Uri));
         ctx.Http.ShouldHaveCalled(Api + "/v2/Create").WithVerb(HttpMethod.Post)
-            .With(call => Json(call)["PrimaryApplicant"]!["FirstName"]!.ToString() == "Ann" && Json(call)["PrimaryApplicant"]!["LastName"]!.ToString() == "Lee");
+            .With(call => Json(call)["PrimaryApplicant"]!["FirstName"]!.ToString() == "Ann" && Json(call)["PrimaryApplicant"]!["LastName"]!.ToString() == "Lee"
+                && Json(call).SelectToken("PrimaryApplicant.PhoneNumbers[0].Number")?.ToString() == "2145550147");
 
         // The stored names come back into General; a Hidden field does not show.
         app.WaitForAssertion(() => Assert.Equal("Ann", app.Find("#first-name").GetAttribute("value")));
@@ -56,17 +57,49 @@ public class NewApplicationTests
     }
 
     [Fact]
-    public async Task A_co_borrower_saves_the_vehicle_section_without_a_vehicle_list_of_its_own()
+    public async Task A_stored_co_borrower_loads_its_own_values_and_saves_the_vehicle_section_without_a_vehicle_list()
     {
         using var ctx = new TestApp();
-        AnswerTheBackEnd(ctx.Http);
+        AnswerTheBackEnd(ctx.Http, coBorrower: new { FirstName = "Omar", LastName = "Reyes" });
         await ctx.Start("/");
         var service = ctx.Services.GetRequiredService<Core.LoanApplicationService>();
 
         var application = await service.Load(Id, CancellationToken.None);
 
-        // Add Applicant makes the co-borrower borrower 2; its consents are saved from its own copy.
+        // Each person loads with their own stored values.
+        Assert.Equal("Ann", application.GeneralSection.Data.FirstName);
+        Assert.Equal("Omar", application.CoborrowerApplication.GeneralSection.Data.FirstName);
+        // Add Applicant makes the co-borrower borrower 2; its consents are saved from its own copy,
+        // which has no vehicles and so no consents to save.
         await service.SaveSelectedConsents(application, Model.ApplicationSectionType.VehiclePropertyInformation, 2, CancellationToken.None);
+        Assert.Empty(application.CoborrowerApplication.VehiclePropertySectionData);
+        ctx.Http.ShouldNotHaveCalled($"{Api}/{Id}/consents/section/*");
+    }
+
+    [Fact]
+    public async Task Add_Applicant_opens_an_empty_General_and_saves_the_second_persons_own_values()
+    {
+        using var ctx = new TestApp();
+        AnswerTheBackEnd(ctx.Http, maximumBorrowers: 2);
+        await ctx.Start($"/loan-application/{Id}/1");
+        var app = ctx.Render<App>();
+        app.WaitForAssertion(() => Assert.Equal("Ann", app.Find("#first-name").GetAttribute("value")));
+        app.Find("#email-address").Input("ann@example.com");
+        app.Find("#general-section-form button[type=submit]").Click();
+
+        app.WaitForElements("button").Single(button => button.TextContent == "Add Applicant").Click();
+
+        app.WaitForAssertion(() => Assert.Equal($"http://localhost/loan-application/{Id}/1#general", ctx.Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Empty(app.Find("#first-name").GetAttribute("value") ?? "");
+        Assert.Empty(app.Find("#email-address").GetAttribute("value") ?? "");
+        app.Find("#first-name").Input("Omar");
+        app.Find("#last-name").Input("Reyes");
+        app.Find("#email-address").Input("omar@example.com");
+        app.Find("#general-section-form button[type=submit]").Click();
+
+        app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled($"{Api}/v2/{Id}").WithVerb(HttpMethod.Post)
+            .With(call => Json(call).SelectToken("CoBorrowers[0].FirstName")?.ToString() == "Omar"
+                && Json(call).SelectToken("CoBorrowers[0].EmailAddress")?.ToString() == "omar@example.com"));
     }
 
     private static JObject Json(FlurlCall call) => JObject.Parse(call.RequestBody);
@@ -75,17 +108,17 @@ public class NewApplicationTests
     /// What the back-end holds right after the application is created: the names from the link, and
     /// a configuration with General and Address visible.
     /// </summary>
-    private static void AnswerTheBackEnd(HttpTest http)
+    private static void AnswerTheBackEnd(HttpTest http, int maximumBorrowers = 1, object? coBorrower = null)
     {
         http.ForCallsTo(Api + "/v2/Create").RespondWithJson(Id);
         http.ForCallsTo($"{Api}/{Id}/Version").RespondWithJson(2);
         http.ForCallsTo($"{Api}/GetApplicationStatus/{Id}").RespondWithJson("InProgress");
         http.ForCallsTo($"{Api}/v2/{Id}").WithVerb(HttpMethod.Get)
-            .RespondWithJson(new { PrimaryApplicant = new { FirstName = "Ann", LastName = "Lee" }, CoBorrowers = Array.Empty<object>() });
+            .RespondWithJson(new { PrimaryApplicant = new { FirstName = "Ann", LastName = "Lee" }, CoBorrowers = coBorrower is null ? Array.Empty<object>() : new[] { coBorrower } });
         http.ForCallsTo($"{Api}/{Id}/configuration").RespondWithJson(new
         {
             UseUsaPhoneFormat = true,
-            MaximumNumberOfBorrowers = 1,
+            MaximumNumberOfBorrowers = maximumBorrowers,
             ApplicationSectionConfigurationModels = new[]
             {
                 Section("General", "FirstName=Required LastName=Required Email=Required MiddleName=Hidden Suffix=Optional Phone=Optional "
@@ -99,6 +132,7 @@ public class NewApplicationTests
         http.ForCallsTo($"{Api}/{Id}/consents/configuration").RespondWithJson(Array.Empty<object>());
         http.ForCallsTo($"{Api}/{Id}/customer/exists").RespondWithJson(new { Exists = false });
         http.ForCallsTo($"{Api}/{Id}/customer/register").RespondWith("token");
+        http.ForCallsTo($"{Api}/{Id}/eligibility/checkeligibility").RespondWithJson(new { IsEligible = true });
         http.ForCallsTo(TestApp.ApiUrl + "/api/System/GetFeatureFlag/*").RespondWithJson(false);
         http.ForCallsTo(TestApp.ApiUrl + "/api/options/classes/*").RespondWithJson(new[] { new { OptionItemId = 1, Item = "Mobile" } });
         http.ForCallsTo(TestApp.ApiUrl + "/api/system/states").RespondWithJson(new { Items = new[] { new { stateId = 1, abbrev = "TX", state = "Texas" } } });

@@ -32,6 +32,8 @@ public class OfferTests
         app.WaitForAssertion(() => Assert.Contains("Convenience fee", app.Markup));
         app.Find("input.k-slider").Change("1000");
         Click(app, "button", "Update Loan Details");
+        // The protection plan is priced again for the new amount.
+        app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled(Api + "/loanmodel/ancillaryproducts/offer").WithRequestBody("*\"LoanAmount\":1000*"));
         Click(app, "button", "Decline protection");
         app.Find("#autopay-checkbox").Change(true);
         Click(app, "button", "Submit");

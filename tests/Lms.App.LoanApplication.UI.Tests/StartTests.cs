@@ -1,3 +1,4 @@
+using System.Globalization;
 using Bunit;
 using Zenlaria.Lms.App.LoanApplication.UI;
 
@@ -19,6 +20,20 @@ public class StartTests
             Assert.Equal(TestApp.ApiUrl + "/api/customerportal/styles/head.css", app.Find("link[rel=stylesheet]").GetAttribute("href"));
             Assert.Equal(new[] { "English", "Spanish" }, app.FindAll(".nav-btns button").Select(b => b.TextContent));
         });
+    }
+
+    [Fact]
+    public async Task An_address_that_forces_English_is_in_English_from_its_first_load_whatever_culture_was_stored()
+    {
+        using var ctx = new TestApp();
+        ctx.JSInterop.Setup<string?>("localStorage.getItem", "culture").SetResult("es-US");
+        await ctx.Start("/errors/unknown_qr_code?ForceLanguage=English");
+
+        await Program.ApplyCulture(ctx.Services);
+
+        Assert.Equal("en-US", CultureInfo.DefaultThreadCurrentUICulture!.Name);
+        var stored = ctx.JSInterop.Invocations["localStorage.setItem"].Select(i => i.Arguments.ToArray()).ToList();
+        Assert.Equal(new[] { new object[] { "culture", "en-US" }, new object[] { "forceLanguage", "English" } }, stored);
     }
 
     [Fact]
