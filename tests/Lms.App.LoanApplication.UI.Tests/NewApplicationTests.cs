@@ -95,11 +95,15 @@ public class NewApplicationTests
         app.Find("#first-name").Input("Omar");
         app.Find("#last-name").Input("Reyes");
         app.Find("#email-address").Input("omar@example.com");
+        // The primary has registered; the co-borrower gives their own SSN (typed through the input mask's script).
+        foreach (var ssn in app.FindComponents<Components.Input.PatternMaskedFormInputText>().Where(input => input.Instance.Id.EndsWith("ssn")))
+            await ssn.InvokeAsync(() => ssn.Instance.OnValueChanged("614908123"));
         app.Find("#general-section-form button[type=submit]").Click();
 
         app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled($"{Api}/v2/{Id}").WithVerb(HttpMethod.Post)
             .With(call => Json(call).SelectToken("CoBorrowers[0].FirstName")?.ToString() == "Omar"
-                && Json(call).SelectToken("CoBorrowers[0].EmailAddress")?.ToString() == "omar@example.com"));
+                && Json(call).SelectToken("CoBorrowers[0].EmailAddress")?.ToString() == "omar@example.com"
+                && Json(call).SelectToken("CoBorrowers[0].SSN")?.ToString() == "614908123"));
     }
 
     private static JObject Json(FlurlCall call) => JObject.Parse(call.RequestBody);

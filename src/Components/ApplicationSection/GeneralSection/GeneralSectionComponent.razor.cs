@@ -294,6 +294,8 @@ public class GeneralSectionComponent : ComponentBase
             return;
         }
 
+        // A co-borrower creates their own account, so their General asks for the SSN and a login.
+        Configuration.AllowUserCreation |= Application.NumberOfBorrowers > 1;
         await HandlePhoneVerifiedInSession();
     }
 
