@@ -787,9 +787,14 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
         /// <returns>A Task.</returns>
         public async Task<LoanValues> UpdateLoanDetails()
         {
+            // A changed amount (details not loaded since) prices the ancillary offer again from the
+            // new estimate; otherwise the offer and its accepted products are kept.
+            var amountChanged = !hasLoadedDetails;
             await GetLoanValues();
-            // The ancillary offer is priced from the estimate, so it follows the new amount.
-            await GetAncillaryProductOffer();
+            if (amountChanged)
+            {
+                await GetAncillaryProductOffer();
+            }
 
             // Refinance loan and loan amount is updated, re-calculate cash to customer.
             if (refinanceLoanId.HasValue)

@@ -34,7 +34,8 @@ public class OfferTests
         Click(app, "button", "Update Loan Details");
         // The protection plan is priced again for the new amount.
         app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled(Api + "/loanmodel/ancillaryproducts/offer").WithRequestBody("*\"LoanAmount\":1000*"));
-        Click(app, "button", "Decline protection");
+        Click(app, "button", "Learn more about protection");
+        Click(app, ".loan-protection button", "Accept");
         app.Find("#autopay-checkbox").Change(true);
         Click(app, "button", "Submit");
 
@@ -43,7 +44,7 @@ public class OfferTests
         Assert.Equal((11u, 1000m, null), (sent.LoanModelId, sent.LoanAmount, sent.DrawAmount));
         Assert.Equal((DisbursementType.Ach, 1u, FundingMethod.InstantOr2Day), (sent.DisbursementType, sent.DisbursementId, sent.FundingMethod));
         Assert.Equal((true, 1u, PaymentType.BankAccount), (sent.IsAutoPay, sent.PaymentMethodId, sent.PaymentType));
-        Assert.Empty(sent.OptionalFeeIds);
+        Assert.Equal(new uint[] { 901 }, sent.OptionalFeeIds);
         ctx.Http.ShouldHaveCalled(Api + "/authenticate/handoff/create").WithRequestBody("*\"TargetRelativePage\":\"/document-requests/upload\"*");
     }
 
