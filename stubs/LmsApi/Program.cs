@@ -135,7 +135,10 @@ app.MapPost("/api/application/v2/Create", async (HttpRequest req, string? qr) =>
     // The converters need both parts present, so missing ones start empty.
     if (model.P("primaryApplicant") is null) model.Set("PrimaryApplicant", new JsonObject());
     if (model.P("coBorrowers") is null) model.Set("CoBorrowers", new JsonArray());
-    var rec = new AppRecord { Id = Guid.NewGuid(), Model = model, QrCode = qr };
+    // With unified pre-qualification on, a new application without the applicant's name (a link with a name starts at
+    // General) is in pre-qualification until that is submitted or General is saved.
+    var prequal = company["featureFlags"].P("3").B() == true && string.IsNullOrEmpty(model.P("primaryApplicant").P("firstName").S());
+    var rec = new AppRecord { Id = Guid.NewGuid(), Model = model, QrCode = qr, Status = prequal ? "InPreQual" : "AppCreated" };
     // A store QR code (its digits name a store) places the application with that store.
     if (uint.TryParse(Lms.Digits(qr), out var storeId) && lms.Store(storeId) is not null) rec.StoreId = storeId;
     lms.Apps[rec.Id] = rec;
@@ -155,7 +158,8 @@ app.MapPost("/api/application/v2/{id:guid}", async (Guid id, HttpRequest req) =>
         lock (rec)
         {
             rec.Model.Merge(model);
-            if (rec.Status is "AppCreated") rec.Status = "InProgress";
+            if (rec.Status is "AppCreated" || rec.Status is "InPreQual" && (rec.Primary.P("preQualification").P("hasBeenSubmitted").B() == true || !string.IsNullOrEmpty(rec.Primary.P("firstName").S())))
+                rec.Status = "InProgress";
         }
         return Results.Ok();
     });
@@ -243,12 +247,13 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
     {
         lock (rec)
         {
-            if (rec.CustomerId is uint linked)
-            {
-                return linked == caller?.Id ? Results.Text(lms.Token(caller)) : Results.Conflict(new { message = "This application already belongs to a customer." });
-            }
-            var userName = body.P("userName").S();
-            var password = body.P("password").S();
+            if (rec.CustomerId is uint linked && linked == caller?.Id) return Results.Text(lms.Token(caller));
+            // The application's own customer without a login yet (a dealer's applicant) is the one registering.
+            var owner = rec.CustomerId is uint ownerId ? lms.Customers.GetValueOrDefault(ownerId) : null;
+            if (owner is { UserName: not null }) return Results.Conflict(new { message = "This application already belongs to a customer." });
+            // A dealer registers the applicant without a login: the user name it sends is its own.
+            var userName = IsDealer(req) ? null : body.P("userName").S();
+            var password = IsDealer(req) ? null : body.P("password").S();
             // A prequalification registers the customer without a login; otherwise both are checked.
             if (userName is not null || password is not null)
             {
@@ -256,7 +261,7 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
                 if (PasswordProblem(password ?? "") is string weak) return Results.BadRequest(new { message = weak });
             }
             var ssn = Lms.Digits(Field(rec, "ssn"));
-            var customer = lms.Customers.Values.FirstOrDefault(c => ssn.Length == 9 && Lms.Digits(c.Ssn) == ssn);
+            var customer = owner ?? lms.Customers.Values.FirstOrDefault(c => ssn.Length == 9 && Lms.Digits(c.Ssn) == ssn);
             if (customer is { UserName: not null }) return Results.Conflict(new { message = "A login already exists for this customer." });
             customer ??= lms.Customers.GetOrAdd(lms.NewId(), newId => new Customer { Id = newId });
             customer.UserName = userName;
