@@ -17,23 +17,12 @@ namespace Zenlaria.Lms.App.LoanApplication.UI
 		public string StyleUrl { get; set; }
 
 		[Inject]
-		NavigationManager NavigationManager { get; set; }
-		[Inject]
 		SessionContext SessionContext { get; set; }
-		[Inject]
-		AppJavascript AppJavascript { get; set; }
 
-		protected override async Task OnInitializedAsync()
+		// A ForceLanguage=English address is stored by Program.ApplyCulture, before the culture is
+		// applied and this first renders.
+		protected override void OnInitialized()
 		{
-			// A plain substring test, so the flag is honored anywhere in the URI, query or path,
-			// and is case-sensitive.
-			if (NavigationManager.Uri.Contains("ForceLanguage=English"))
-			{
-				// Culture is set before the force-language flag, both through JavaScript interop.
-				await AppJavascript.SetCulture("en-US");
-				await AppJavascript.SetForceLanguage("English");
-			}
-
 			// The stylesheet is always served from the related API host, e.g. an ApiUrl ending
 			// without a slash gives ".../api/customerportal/styles/head.css".
 			var baseUrl = SessionContext.RelatedProducts.ApiUrl;

@@ -59,8 +59,11 @@ namespace Zenlaria.Lms.App.LoanApplication.UI
         {
             var appJavascript = services.GetRequiredService<AppJavascript>();
             var culture = await appJavascript.GetCulture();
+            // A plain substring test, so the flag is honored anywhere in the URI, query or path,
+            // and is case-sensitive.
             if (services.GetRequiredService<NavigationManager>().Uri.Contains("ForceLanguage=English"))
             {
+                // Culture is set before the force-language flag, both through JavaScript interop.
                 culture = "en-US";
                 await appJavascript.SetCulture(culture);
                 await appJavascript.SetForceLanguage("English");

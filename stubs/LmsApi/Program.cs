@@ -252,8 +252,9 @@ app.MapPost("/api/application/{id:guid}/customer/register", async (Guid id, Http
             var owner = rec.CustomerId is uint ownerId ? lms.Customers.GetValueOrDefault(ownerId) : null;
             if (owner is { UserName: not null }) return Results.Conflict(new { message = "This application already belongs to a customer." });
             // A dealer registers the applicant without a login: the user name it sends is its own.
-            var userName = IsDealer(req) ? null : body.P("userName").S();
-            var password = IsDealer(req) ? null : body.P("password").S();
+            var dealer = IsDealer(req);
+            var userName = dealer ? null : body.P("userName").S();
+            var password = dealer ? null : body.P("password").S();
             // A prequalification registers the customer without a login; otherwise both are checked.
             if (userName is not null || password is not null)
             {
