@@ -76,11 +76,13 @@ public class NewApplicationTests
         ctx.Http.ShouldNotHaveCalled($"{Api}/{Id}/consents/section/*");
     }
 
-    [Fact]
-    public async Task Add_Applicant_opens_an_empty_General_and_saves_the_second_persons_own_values()
+    [Theory]
+    [InlineData("Continue")]
+    [InlineData("Begin the verification process now")]
+    public async Task Add_Applicant_opens_an_empty_General_and_saves_the_second_persons_own_values(string save)
     {
         using var ctx = new TestApp();
-        AnswerTheBackEnd(ctx.Http, maximumBorrowers: 2);
+        AnswerTheBackEnd(ctx.Http, maximumBorrowers: 2, textMessaging: true);
         await ctx.Start($"/loan-application/{Id}/1");
         var app = ctx.Render<App>();
         app.WaitForAssertion(() => Assert.Equal("Ann", app.Find("#first-name").GetAttribute("value")));
@@ -98,7 +100,14 @@ public class NewApplicationTests
         // The primary has registered; the co-borrower gives their own SSN (typed through the input mask's script).
         foreach (var ssn in app.FindComponents<Components.Input.PatternMaskedFormInputText>().Where(input => input.Instance.Id.EndsWith("ssn")))
             await ssn.InvokeAsync(() => ssn.Instance.OnValueChanged("614908123"));
-        app.Find("#general-section-form button[type=submit]").Click();
+        // A mobile phone is verified by a texted code; the application is saved before the code page opens.
+        if (save != "Continue")
+        {
+            var phone = app.FindComponents<Components.Input.PatternMaskedFormInputText>().Single(input => input.Instance.Id == "primary-phone-number");
+            await phone.InvokeAsync(() => phone.Instance.OnValueChanged("2145567397"));
+            app.Find("#primary-phone-type").Change("1");
+        }
+        app.WaitForElements("#general-section-form button").Single(button => button.TextContent == save).Click();
 
         app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled($"{Api}/v2/{Id}").WithVerb(HttpMethod.Post)
             .With(call => Json(call).SelectToken("CoBorrowers[0].FirstName")?.ToString() == "Omar"
@@ -112,7 +121,7 @@ public class NewApplicationTests
     /// What the back-end holds right after the application is created: the names from the link, and
     /// a configuration with General and Address visible.
     /// </summary>
-    private static void AnswerTheBackEnd(HttpTest http, int maximumBorrowers = 1, object? coBorrower = null)
+    private static void AnswerTheBackEnd(HttpTest http, int maximumBorrowers = 1, object? coBorrower = null, bool textMessaging = false)
     {
         http.ForCallsTo(Api + "/v2/Create").RespondWithJson(Id);
         http.ForCallsTo($"{Api}/{Id}/Version").RespondWithJson(2);
@@ -122,6 +131,7 @@ public class NewApplicationTests
         http.ForCallsTo($"{Api}/{Id}/configuration").RespondWithJson(new
         {
             UseUsaPhoneFormat = true,
+            IsTextMessagingEnabled = textMessaging,
             MaximumNumberOfBorrowers = maximumBorrowers,
             ApplicationSectionConfigurationModels = new[]
             {
@@ -136,9 +146,10 @@ public class NewApplicationTests
         http.ForCallsTo($"{Api}/{Id}/consents/configuration").RespondWithJson(Array.Empty<object>());
         http.ForCallsTo($"{Api}/{Id}/customer/exists").RespondWithJson(new { Exists = false });
         http.ForCallsTo($"{Api}/{Id}/customer/register").RespondWith("token");
+        http.ForCallsTo(TestApp.ApiUrl + "/api/Communication/RequestPinByText").RespondWithJson(new { result = true, message = "Sent" });
         http.ForCallsTo($"{Api}/{Id}/eligibility/checkeligibility").RespondWithJson(new { IsEligible = true });
         http.ForCallsTo(TestApp.ApiUrl + "/api/System/GetFeatureFlag/*").RespondWithJson(false);
-        http.ForCallsTo(TestApp.ApiUrl + "/api/options/classes/*").RespondWithJson(new[] { new { OptionItemId = 1, Item = "Mobile" } });
+        http.ForCallsTo(TestApp.ApiUrl + "/api/options/classes/*").RespondWithJson(new[] { new { OptionItemId = 1, Item = "Mobile" }, new { OptionItemId = 2, Item = "Home" } });
         http.ForCallsTo(TestApp.ApiUrl + "/api/system/states").RespondWithJson(new { Items = new[] { new { stateId = 1, abbrev = "TX", state = "Texas" } } });
     }
 
@@ -146,6 +157,7 @@ public class NewApplicationTests
     {
         Section = name,
         IsVisible = true,
-        FieldConfigurations = fields.Split(' ').Select(f => f.Split('=')).Select(f => new { Field = f[0], FieldVisibility = f[1] })
+        FieldConfigurations = fields.Split(' ').Select(f => f.Split('='))
+            .Select(f => new { Field = f[0], FieldVisibility = f[1], FieldOptions = f[0] == "VerificationPhoneType" ? new uint[] { 1 } : Array.Empty<uint>() })
     };
 }

@@ -283,7 +283,7 @@ public class GeneralSectionComponent : ComponentBase
             return;
         }
 
-        await LoanApplicationService.UpdateV2(Application, CancellationToken.None);
+        await LoanApplicationService.UpdateV2(Application, CancellationToken.None, Application.NumberOfBorrowers);
         Navigation.OpenPhoneVerification(Application.ApplicationId, Data.PrimaryPhoneNumber, Model.ApplicationStartSection.General);
     }
 
