@@ -108,8 +108,8 @@ public class AddressSectionMapper
                 application.Applicant.Addresses = new List<AddressModel>();
             }
 
-            // Appends without removing earlier entries, so mapping twice leaves two primary
-            // addresses.
+            // Replaces any earlier primary address so mapping twice leaves one primary address.
+            application.Applicant.Addresses = application.Applicant.Addresses.Where(a => !a.IsPrimary).ToList();
             application.Applicant.Addresses.Add(address);
         }
     }
