@@ -151,24 +151,32 @@ public partial class BankSection
         // info is fetched and the iframe set up again on each re-render.
         if (SessionContext.IsAuthenticated && showOmniaPay)
         {
-            OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
-            string finixAccountId = response.ApplicationId;
-            string environment = "Sandbox";
-
-            // An empty provider application id means the embedded form is never set up, leaving
-            // the container div empty.
-            if (!string.IsNullOrWhiteSpace(finixAccountId))
+            try
             {
-                if (!response.IsSandbox)
+                OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
+                string finixAccountId = response.ApplicationId;
+                string environment = "Sandbox";
+
+                // An empty provider application id means the embedded form is never set up, leaving
+                // the container div empty.
+                if (!string.IsNullOrWhiteSpace(finixAccountId))
                 {
-                    environment = "Live";
+                    if (!response.IsSandbox)
+                    {
+                        environment = "Live";
+                    }
+
+                    string lang = await AppJavascript.GetCulture();
+
+                    // The final flag is false here and true from ChangeBank; its meaning lies in the
+                    // script.
+                    await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, false);
                 }
-
-                string lang = await AppJavascript.GetCulture();
-
-                // The final flag is false here and true from ChangeBank; its meaning lies in the
-                // script.
-                await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, false);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "Failed while setting up the bank form");
+                opErrors = StringResource["BankResponseErrorTryAgain", ex.Message];
             }
         }
     }
@@ -398,8 +406,8 @@ public partial class BankSection
     }
 
     /// <summary>
-    /// async void: exceptions from the provider or JS call are not observable by the caller and can
-    /// surface as unhandled.
+    /// async void: exceptions from the provider or JS call are caught here, logged and shown
+    /// through opErrors, since the caller cannot observe them.
     /// </summary>
     private async void ChangeBank()
     {
@@ -421,20 +429,28 @@ public partial class BankSection
         showOmniaPay = true;
         showOmniaPayChange = false;
 
-        OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
-        string finixAccountId = response.ApplicationId;
-        string environment = "Sandbox";
-
-        if (!string.IsNullOrWhiteSpace(finixAccountId))
+        try
         {
-            if (!response.IsSandbox)
+            OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
+            string finixAccountId = response.ApplicationId;
+            string environment = "Sandbox";
+
+            if (!string.IsNullOrWhiteSpace(finixAccountId))
             {
-                environment = "Live";
+                if (!response.IsSandbox)
+                {
+                    environment = "Live";
+                }
+
+                string lang = await AppJavascript.GetCulture();
+
+                await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, true);
             }
-
-            string lang = await AppJavascript.GetCulture();
-
-            await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, true);
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Failed while setting up the bank form after changing bank");
+            opErrors = StringResource["BankResponseErrorTryAgain", ex.Message];
         }
 
         StateHasChanged();
