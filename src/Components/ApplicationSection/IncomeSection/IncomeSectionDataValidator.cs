@@ -28,6 +28,15 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
             _loanApplicationProvider = loanApplicationProvider;
             _incomeSectionResource = incomeSectionResource;
 
+            // Clears the run flag before any pay-schedule check, so the final LastPayDate rule
+            // only sees a result from this validation.
+            RuleFor(data => data)
+                .Must(data =>
+                {
+                    data.ValidatePayFrequencyDataHasRun = false;
+                    return true;
+                });
+
             RuleFor(data => data.IncomeType)
                 .HasValueWhenApplicationFieldRequired((IncomeSectionConfiguration configuration) => configuration.IncomeType, "SectionConfiguration")
                 .WithResourceMessage(_incomeSectionResource, "IncomeTypeRequired");
