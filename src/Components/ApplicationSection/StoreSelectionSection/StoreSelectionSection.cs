@@ -69,7 +69,7 @@ public partial class StoreSelectionSection
             // ResetLocationStore reads the store id just set, fills the store dropdown and returns
             // the state owning that store, or null when there is no store map.
             uint? newState = Configuration.ResetLocationStore(Data);
-            if (newState != null)
+            if (newState != null && newState != 0)
             {
                 Data.LocationStateId = newState;
                 // The store id is set again because ResetLocationStore clears it when the store is
