@@ -396,7 +396,7 @@ public partial class VehiclePropertySection
 
         // The lookup needs the feature enabled and a full 17-character VIN. It reads
         // VehicleType.Value, so the vehicle must have a type.
-        if (this.isEnabledBlackbookVinLookup.GetValueOrDefault() && data.Vin.Length == ValidVinLength)
+        if (this.isEnabledBlackbookVinLookup.GetValueOrDefault() && data.Vin.Length == ValidVinLength && data.VehicleType != null)
         {
             blackbookData = await CustomerService.GetBlackbookLookup(data.Vin, data.VehicleType.Value, storeId, data.TagStateId, (int)(data?.Mileage ?? 0), CancellationToken.None);
         }
@@ -434,8 +434,8 @@ public partial class VehiclePropertySection
             tempVIN = data.Vin;
             vinNotFound = false;
             makeNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
-            modelNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
-            yearNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
+            modelNeedsEdit = string.IsNullOrEmpty(data.Model) ? true : false;
+            yearNeedsEdit = string.IsNullOrEmpty(data.Year) ? true : false;
             Console.WriteLine($"BB retuned Model={data.Make}, Make={data.Model}, Year={data.Year}, Value={data.EstimatedValue}");
         }
         else
@@ -647,8 +647,8 @@ public partial class VehiclePropertySection
                 message = null;
                 vinNotFound = false;
                 makeNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
-                modelNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
-                yearNeedsEdit = string.IsNullOrEmpty(data.Make) ? true : false;
+                modelNeedsEdit = string.IsNullOrEmpty(data.Model) ? true : false;
+                yearNeedsEdit = string.IsNullOrEmpty(data.Year) ? true : false;
 
                 // Trigger form updation
                 await validationContext.ValidateField(new FieldIdentifier(this.data, "Year"));
@@ -699,7 +699,7 @@ public partial class VehiclePropertySection
         (bool validationResult, object sectionData) validationResult = await this.sectionEditForm.Validate();
 
         bool validImages = true;
-        List<ImageViewerImage> viewerImages = new List<ImageViewerImage>();
+        List<ImageViewerImage> viewerImages = null;
 
         // Photos are fetched only when they are required and the cached count shows none.
         if (this.isImageUploadVisible && this.isImageUploadRequired && vehicleData.VehicleImageCount <= 0)
@@ -833,7 +833,7 @@ public partial class VehiclePropertySection
             // A vehicle counts as used elsewhere only when another loan secures with it, matched
             // by id or VIN.
             vehicle.IsUserdInAnotherLoan =
-                vehiclesInAnotherLoan.Any(x => (x.CustomerVehicleId == vehicle.CustomerVehicleId || x.Vin == vehicle.Vin) && x.SecureLoanWithVehicle == true);
+                vehiclesInAnotherLoan.Any(x => (x.CustomerVehicleId == vehicle.CustomerVehicleId || (x.Vin == vehicle.Vin && !string.IsNullOrWhiteSpace(vehicle.Vin))) && x.SecureLoanWithVehicle == true);
 
             // A vehicle used in another loan can never stay selected here.
             vehicle.SecureLoanWithVehicle = vehicle.IsUserdInAnotherLoan.Value ? false : vehicle.SecureLoanWithVehicle;
@@ -1075,11 +1075,11 @@ public partial class VehiclePropertySection
             decimal decimalMileageAdjustmentValue = !string.IsNullOrEmpty(mileageAdjustmentValue) ? decimal.Parse(mileageAdjustmentValue) : decimal.Zero;
             decimal decimalTempEstimatedValue = !string.IsNullOrEmpty(tempEstimatedValue) ? decimal.Parse(tempEstimatedValue) : decimal.Zero;
 
-            // if mileage adjustment is more than 50% reduction in value then add by 50%
+            // if mileage adjustment is more than 50% reduction in value then reduce by 50%
             // if mileage adjustment is greater than orginal estimated price the add by 50%
             if (Math.Abs(decimalMileageAdjustmentValue) > decimalTempEstimatedValue / 2)
             {
-                decimalMileageAdjustmentValue = decimalTempEstimatedValue / 2;
+                decimalMileageAdjustmentValue = Math.Sign(decimalMileageAdjustmentValue) * decimalTempEstimatedValue / 2;
                 decimal updateValue = decimalTempEstimatedValue + decimalMileageAdjustmentValue;
 
                 return updateValue.ToString();
