@@ -42,9 +42,9 @@ public partial class FormCurrencyInput : FormInputBase<ApplicationField, decimal
     {
         result = default;
         validationErrorMessage = null;
-        // This parses with the current culture, while FormatValueAsString writes invariant text,
-        // so the two agree only where "." is the decimal separator.
-        var success = decimal.TryParse(value, out var parsedValue);
+        // This parses with the invariant culture, matching the invariant text that
+        // FormatValueAsString writes, so "." is the decimal separator everywhere.
+        var success = decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var parsedValue);
 
         if (!success)
             return false;
