@@ -61,7 +61,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Input
             builder.AddAttribute(11, "id", Id);
             builder.AddAttribute(12, "disabled", IsDisabled);
             builder.AddAttribute(13, "placeholder", Placeholder);
-            // Always rendered; the first render removes it again when PhoneSymbolsOnly is false.
+            // Always rendered; the render that creates the mask removes it again when PhoneSymbolsOnly is false.
             builder.AddAttribute(14, "onkeydown", PhoneSymbolsKeyFilter);
             builder.CloseElement();
 
@@ -76,9 +76,9 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Input
         {
             await base.OnAfterRenderAsync(firstRender);
 
-            // The script needs the element to exist, so it is only created after the first render
-            // and only when the field was drawn.
-            if (FieldConfiguration.IsVisible && firstRender)
+            // The script needs the element to exist, so it is only created after a render
+            // in which the field was drawn.
+            if (FieldConfiguration.IsVisible && _interopThis == null)
             {
                 _interopThis = DotNetObjectReference.Create(this);
                 _patternInputMaskJS = await JSRuntime.InvokeAsync<IJSObjectReference>("createPatternMask", Id, _interopThis, MaskPattern);
@@ -109,12 +109,13 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Input
             await base.OnParametersSetAsync();
             // Pushes the value again only when it differs from the mask's, which avoids a
             // write-back loop with OnValueChanged.
-            if (_patternInputMaskJS != null && !string.IsNullOrEmpty(CurrentValueAsString))
+            if (_patternInputMaskJS != null)
             {
+                var expectedValue = CurrentValueAsString ?? string.Empty;
                 var actualValue = await _patternInputMaskJS.InvokeAsync<string>("getValue");
-                if (actualValue != CurrentValueAsString)
+                if (actualValue != expectedValue)
                 {
-                    await _patternInputMaskJS.InvokeVoidAsync("setValue", CurrentValueAsString);
+                    await _patternInputMaskJS.InvokeVoidAsync("setValue", expectedValue);
                 }
             }
         }
