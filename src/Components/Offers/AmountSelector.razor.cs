@@ -50,10 +50,14 @@ public partial class AmountSelector : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// async void means errors from UpdateLoanAmount are not seen by the caller, and
-    /// EnterButtonPressed does not wait for this to finish.
+    /// async void means errors from UpdateLoanAmount are not seen by the caller.
     /// </summary>
     private async void LoanAmountChanged(decimal amount)
+    {
+        await ApplyLoanAmount(amount);
+    }
+
+    private async Task ApplyLoanAmount(decimal amount)
     {
         OffersService.SetIsValidAmount(true);
 
@@ -82,7 +86,7 @@ public partial class AmountSelector : ComponentBase, IDisposable
 
     private async Task EnterButtonPressed()
     {
-        LoanAmountChanged(loanAmount);
+        await ApplyLoanAmount(loanAmount);
         await EnterPressed.InvokeAsync(true);
     }
 
