@@ -121,8 +121,12 @@ public partial class AncillaryProductPicker : ComponentBase
 
     private async Task Decline()
     {
-        // Unlike Accept, other fees keep their earlier value, so one fee can be false while
-        // another stays true.
+        // Like Accept, clears every fee's choice first so no earlier accepted fee stays true.
+        foreach (AncillaryProductFee item in OffersService.AncillaryProductOffer.Products[OffersService.AncillaryProductIndex].Fees)
+        {
+            item.IsSelected = null;
+        }
+
         AncillaryProductFee fee = OffersService.AncillaryProductOffer.Products[OffersService.AncillaryProductIndex].Fees.FirstOrDefault(f => f.Id == SelectedFeeId);
         if (fee != null)
         {
