@@ -138,9 +138,12 @@ public partial class LOC : ComponentBase, IDisposable
         else if (loanValues.DrawFeePercent > 0m)
         {
             // The percentage is a whole-number percent, so 5 on a draw of 200 gives 5 / 100 * 200
-            // = 10.00. A flat fee takes precedence. When both are zero the previous fee is left
-            // unchanged.
+            // = 10.00. A flat fee takes precedence. When both are zero the fee is zero.
             drawFee = loanValues.DrawFeePercent / 100m * drawAmount;
+        }
+        else
+        {
+            drawFee = 0m;
         }
     }
 
@@ -167,8 +170,9 @@ public partial class LOC : ComponentBase, IDisposable
             // draw minimum. GetRules must run before this, which is why initialization awaits it
             // first.
             drawAmount = isEnabledSetLOCDrawToLoanAmount ? loanAmount.Value : drawMinimum;
+            OffersService.SetDrawAmount(drawAmount);
             UpdateDrawFee();
-            drawProceeds = drawAmount;
+            drawProceeds = loanValues.IsPrePaidPrincipalSubtract ? drawAmount - drawFee : drawAmount;
             placeholderText = OffersStrings["draw_amount"];
         }
     }
@@ -228,6 +232,11 @@ public partial class LOC : ComponentBase, IDisposable
         // for fractional draws.
         OffersService.SetDrawAmount(drawAmount);
 
+        if (loanValues == null)
+        {
+            return;
+        }
+
         UpdateDrawFee();
 
         // Proceeds are only recalculated for whole-dollar draws. A fractional draw keeps the
@@ -267,8 +276,7 @@ public partial class LOC : ComponentBase, IDisposable
         else
         {
             // The draw is first pushed through the clamp and then Configure resets it to the
-            // rule-driven default, recomputing the fee. Proceeds end equal to the draw amount with
-            // no fee subtracted.
+            // rule-driven default, recomputing the fee and proceeds.
             DrawAmountChanged(1.0m);
             Configure();
         }
