@@ -98,6 +98,9 @@ namespace ConvertApp
                     //loanrequest
                     LoanRequestInformation(isCoborrower);
 
+                    //loan application link
+                    LoanApplicationLink(isCoborrower);
+
                     // Only the first V1 co-borrower is converted; any further entries are ignored.
                     _mod_v2_Applicant = _mod_v2.CoBorrowers[0];
                 }
