@@ -504,12 +504,13 @@ public class LoanApplicationService
 	{
 		var applicationId = application?.ApplicationId ?? default;
 
-		// Each step down the chain lowers borrowerNumber. For example, 2 moves to the co-borrower
-		// and ends at 1; a number past the end of the chain reaches null and throws.
-		while (application != null && borrowerNumber > 1)
+		// Each step down the chain lowers a counter copied from borrowerNumber. For example, 2 moves to the co-borrower
+		// and the counter ends at 1; a number past the end of the chain reaches null and throws.
+		var remainingSteps = borrowerNumber;
+		while (application != null && remainingSteps > 1)
 		{
 			application = application.CoborrowerApplication;
-			borrowerNumber--;
+			remainingSteps--;
 		}
 
 		if (application == null) throw new Exception($"No applicant data for borrower {borrowerNumber}.");
@@ -791,7 +792,7 @@ public class LoanApplicationService
 		var userLocation = await this.loanApplicationProvider.GetUserLocationInfo();
 		// The first location's phone goes into the message. If there is none, the text reads "Call
 		// " followed by nothing.
-		var storePhoneNumber = userLocation?.Items[0]?.Phone ?? null;
+		var storePhoneNumber = userLocation?.Items?.FirstOrDefault()?.Phone ?? null;
 		
 		// Get vendor name
 		var vendorInfo = await this.loanApplicationProvider.GetPartnerInfo();
