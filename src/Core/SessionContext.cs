@@ -147,9 +147,9 @@ public class SessionContext
         authenticationToken = await appJavascript.GetJwt();
         userName = await appJavascript.GetUsername();
         userKind = await appJavascript.GetUserKind();
-        // User information goes to the tracker only when no user name is stored, using "cp" as the
+        // User information goes to the tracker only when a user name is stored, using "cp" as the
         // kind when none is known.
-        if (string.IsNullOrEmpty(userName))
+        if (!string.IsNullOrEmpty(userName))
             await tracker.SetUserInformation(userKind?.ToString() ?? "cp", userName);
     }
 
