@@ -111,16 +111,24 @@ public class FluentValidationContext<TModelType> : IFluentValidationContext
         var result = await validator.ValidateAsync(context);
         // Empties the field's set but keeps the key, so the field still appears with no messages.
         ClearMessagesByField(field);
+        var eventFields = new HashSet<FieldIdentifier> { field };
+        foreach (var key in messages.Keys.Where(k => ReferenceEquals(k.Model, field.Model) && k.FieldName.StartsWith(field.FieldName + "[", StringComparison.Ordinal)).ToList())
+        {
+            ClearMessagesByField(key);
+            eventFields.Add(key);
+        }
         foreach (var item in result.Errors)
         {
-            // All errors from this run go to the one field, including failures whose property name
-            // carries a document suffix.
-            AddMessage(field, item.ErrorMessage);
+            // Each failure goes to the field named by its property name, so failures whose
+            // property name carries a document suffix map to their own identifiers.
+            var f = string.IsNullOrEmpty(item.PropertyName) ? field : new FieldIdentifier(field.Model, item.PropertyName);
+            eventFields.Add(f);
+            AddMessage(f, item.ErrorMessage);
         }
 
         OnValidationStateChanged?.Invoke(this, new FluentValidationChangedEventArgs()
         {
-            Fields = new FieldIdentifier[] { field }
+            Fields = eventFields.ToArray()
         });
 
         return result.IsValid;
