@@ -83,6 +83,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                     var requestComplete = await HandoffProvider.CreateHandOff(customerPortalAppUrl.Authority, destination);
                     NavigationManager.NavigateTo(requestComplete.HandoffUrl, false, false);
                 }
+                return;
             }
             // sync all the app data to lms, the appinfo is 
             // required for the account aggregation
