@@ -369,6 +369,7 @@ public class Offers : ComponentBase, IDisposable
         catch
         {
             NavigationManager.NavigateTo("/error", false);
+            return;
         }
 
         // Refinance object
