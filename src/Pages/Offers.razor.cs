@@ -110,7 +110,10 @@ public class Offers : ComponentBase, IDisposable
         customer = await ProfileProvider.GetCustomerProfile();
         SessionContext.SetCustomer(customer);
 
-        await OffersService.GetInitialData(AppId);
+        if (!await OffersService.GetInitialData(AppId))
+        {
+            return;
+        }
 
 
         refinanceLoanId = OffersService.RefinanceLoanId;

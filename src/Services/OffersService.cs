@@ -303,15 +303,15 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
         /// Populates the loan model data.
         /// </summary>
         /// <param name="appId">Gets the appId.</param>
-        /// <returns>A Task.</returns>
-        public async Task GetInitialData(Guid appId)
+        /// <returns>False when the applicant was handed off to the customer portal.</returns>
+        public async Task<bool> GetInitialData(Guid appId)
         {
             this.appId = appId;
             displayAutopayRequired = false;
 
             // If the applicant has no present offers, they are handed off to the customer portal.
             // The SAS/OTP log check picks the path: the identity step when it returns true,
-            // document upload otherwise. Execution continues after NavigateTo.
+            // document upload otherwise. The method returns after NavigateTo.
             if (!await offersProvider.GetPresentOffersByApplicationId(appId))
             {
                 string servicePath = string.Empty;
@@ -335,6 +335,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
                 var preparedHandoffRequest = await handoffProvider.CreateHandOff(portalUrl.Authority, servicePath); 
                 
                 navigationManager.NavigateTo(preparedHandoffRequest.HandoffUrl, false);
+                return false;
             }
 
             // Refinance lookup needs an authenticated session. Otherwise refinanceLoanId stays
@@ -381,6 +382,8 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
                     await GetFundingMethodFees(appId);
                 }
             }
+
+            return true;
         }
 
         /// <summary>
@@ -576,10 +579,13 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Services
                     // model and loanAmountSet can end up holding different lists.
                     availableLoanModel.LoanAmounts.MinMaxRanges = loanAmountSet.MinMaxRanges;
                     loanAmountSet.MinMaxRanges = loanAmountSet.MinMaxRanges.OrderBy(x => x.Minimum).ThenBy(x => x.Maximum).ToList();
-                    // If every range was filtered out, FirstOrDefault returns null and Last throws
-                    // on the empty list.
-                    availableLoanModel.MinAmount = loanAmountSet.MinMaxRanges.FirstOrDefault().Minimum;
-                    availableLoanModel.MaxAmount = loanAmountSet.MinMaxRanges.Last().Maximum;
+                    // If every range was filtered out, MinAmount and MaxAmount stay 0 and the
+                    // model is later dropped by the MaxAmount > 0 check.
+                    if (loanAmountSet.MinMaxRanges.Count() > 0)
+                    {
+                        availableLoanModel.MinAmount = loanAmountSet.MinMaxRanges.FirstOrDefault().Minimum;
+                        availableLoanModel.MaxAmount = loanAmountSet.MinMaxRanges.Last().Maximum;
+                    }
                 }
 
                 // If any offer is flagged single-offer, every model with a positive offer amount
