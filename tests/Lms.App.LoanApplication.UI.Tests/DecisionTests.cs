@@ -37,6 +37,21 @@ public class DecisionTests
     }
 
     [Fact]
+    public async Task An_application_already_complete_goes_to_its_offers_without_being_submitted_again()
+    {
+        using var ctx = new TestApp();
+        ctx.Http.ForCallsTo($"{Api}/application/GetApplicationStatus/{Id}").RespondWithJson("Complete");
+        AnswerTheDecision(ctx.Http, "{\"isError\":false,\"isApproved\":true,\"errorMessage\":null}");
+        await ctx.Start($"/loan-application/{Id}/complete");
+
+        var page = ctx.Render<Pages.CompleteApplication>(p => p.Add(c => c.ApplicationId, Guid.Parse(Id)));
+
+        page.WaitForAssertion(() => Assert.Equal($"http://localhost/loan-application/{Id}/offers", Nav(ctx).Uri));
+        ctx.Http.ShouldNotHaveCalled($"{Api}/application/{Id}/customer/sync");
+        ctx.Http.ShouldNotHaveCalled($"{Api}/application/{Id}/initialSubmit");
+    }
+
+    [Fact]
     public async Task Download_document_on_the_decline_page_opens_the_decision_letter()
     {
         using var ctx = new TestApp();

@@ -74,6 +74,10 @@ public class NewApplicationTests
         await service.SaveSelectedConsents(application, Model.ApplicationSectionType.VehiclePropertyInformation, 2, CancellationToken.None);
         Assert.Empty(application.CoborrowerApplication.VehiclePropertySectionData);
         ctx.Http.ShouldNotHaveCalled($"{Api}/{Id}/consents/section/*");
+        // The co-borrower's ticked General consents are saved under borrower 2, not over the borrower's.
+        application.CoborrowerApplication.GeneralSection.Data.SelectedConsentDocumentIds = [5];
+        await service.SaveSelectedConsents(application, Model.ApplicationSectionType.General, 2, CancellationToken.None);
+        ctx.Http.ShouldHaveCalled($"{Api}/{Id}/consents/section/1/borrower/2/select").WithRequestBody("[5]");
     }
 
     [Theory]

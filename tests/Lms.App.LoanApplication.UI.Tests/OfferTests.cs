@@ -90,6 +90,78 @@ public class OfferTests
     }
 
     [Fact]
+    public async Task Taking_a_draw_again_after_choosing_none_submits_the_loan_amount_less_the_draw_fee_as_proceeds()
+    {
+        using var ctx = new TestApp();
+        var app = await OpenTheOffers(ctx);
+        Click(app, "button", "Decline protection");
+        Click(app, "button.loan-selection-btn", "Line of Credit");
+        app.WaitForAssertion(() => app.Find("#draw-amount-textbox"));
+        app.Find("#autopay-checkbox").Change(true);
+        var noDraw = () => app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox");
+
+        noDraw().Change(true);
+        noDraw().Change(false);
+
+        app.WaitForAssertion(() => Assert.Contains("$2375.00", app.FindAll(".loan-details-section").Single(d => d.TextContent.Contains("Net proceeds")).TextContent));
+        Click(app, "button", "Submit");
+        app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled(Submit));
+        Assert.Equal(2500m, Submitted(ctx.Http).DrawAmount);
+    }
+
+    [Fact]
+    public async Task Declining_protection_after_accepting_another_plan_sends_no_plan()
+    {
+        using var ctx = new TestApp();
+        var app = await OpenTheOffers(ctx);
+        Click(app, "button", "Learn more about protection");
+        Click(app, ".loan-protection button", "Accept");
+        Click(app, "button", "Learn more about protection");
+        app.WaitForAssertion(() => app.FindAll(".loan-protection label").Single(l => l.TextContent.Contains("Plus")).QuerySelector("input")!.Change(true));
+        Click(app, ".loan-protection button", "Decline");
+        app.Find("#autopay-checkbox").Change(true);
+        Click(app, "button", "Submit");
+
+        app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled(Submit));
+        Assert.Empty(Submitted(ctx.Http).OptionalFeeIds ?? []);
+    }
+
+    [Fact]
+    public async Task An_offer_whose_consent_documents_are_not_saved_goes_to_the_error_page_unsubmitted()
+    {
+        using var ctx = new TestApp();
+        ctx.Http.ForCallsTo($"{Api}/application/{Id}/customer/applicationconsentdocuments").RespondWith(status: 500);
+        var app = await OpenTheOffers(ctx);
+        Click(app, "button", "Decline protection");
+        app.Find("#autopay-checkbox").Change(true);
+        Click(app, "button", "Submit");
+
+        app.WaitForAssertion(() => Assert.Equal("http://localhost/error", ctx.Services.GetRequiredService<NavigationManager>().Uri));
+        ctx.Http.ShouldNotHaveCalled(Submit);
+    }
+
+    [Fact]
+    public async Task An_application_without_a_present_offer_is_handed_off_to_the_portal_without_loading_offers()
+    {
+        using var ctx = new TestApp();
+        ctx.Http.ForCallsTo($"{Api}/application/{Id}/presentOffer").RespondWithJson(false);
+        var app = await OpenTheOffers(ctx);
+
+        app.WaitForAssertion(() => Assert.Equal("http://portal.test/h/h1", ctx.Services.GetRequiredService<NavigationManager>().Uri));
+        ctx.Http.ShouldNotHaveCalled($"{Api}/application/{Id}/decision/full");
+    }
+
+    [Fact]
+    public async Task A_product_whose_ranges_all_lie_above_its_offered_amount_is_left_out()
+    {
+        using var ctx = new TestApp();
+        var app = await OpenTheOffers(ctx, new { loanModelId = 11, minMaxRanges = new[] { new { minimum = 3500, maximum = 4000 } } });
+
+        app.WaitForAssertion(() => Assert.Single(app.FindAll("button.loan-selection-btn"), b => b.TextContent.Contains("Line of Credit")));
+        Assert.DoesNotContain(app.FindAll("button.loan-selection-btn"), b => b.TextContent.Contains("Installment Loan"));
+    }
+
+    [Fact]
     public async Task A_funding_fee_above_zero_must_be_chosen()
     {
         using var ctx = new TestApp();
@@ -180,7 +252,7 @@ public class OfferTests
         http.ForCallsTo(Api + "/loanmodel/ancillaryproducts/offer").WithRequestBody("*\"LoanModelId\":11*").RespondWithJson(new
         {
             headerText = "Protect your loan", descriptionText = "<p>Optional products.</p>", disclaimerText = "<small>Never required.</small>",
-            products = new[] { new { headerText = "Loan Protection", fees = new[] { new { id = 901, name = "Loan Protection Plan" } } } }
+            products = new[] { new { headerText = "Loan Protection", fees = new[] { new { id = 901, name = "Loan Protection Plan" }, new { id = 902, name = "Loan Protection Plus" } } } }
         });
         http.ForCallsTo(Api + "/loanmodel/ancillaryproducts/offer").RespondWithJson(new { products = Array.Empty<object>() });
         http.ForCallsTo($"{Api}/application/{Id}/situate").RespondWithJson(new { resolvedStoreLocation = 1 });
