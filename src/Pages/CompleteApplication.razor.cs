@@ -49,7 +49,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
             }
 
             // CXLMS-155: New Offers Page Migration
-            var useNewOffers = await SystemProvider.GetFeatureFlag(1);
+            var useNewOffers = await SystemProvider.GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.ApplicationOffers);
             if (useNewOffers)
             {
                 errorLink = $"/loan-application/{ApplicationId}/error";

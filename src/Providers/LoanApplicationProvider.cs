@@ -489,7 +489,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Providers
             // Feature flag 5 picks which portal URL the decision email links to. The flag is
             // awaited before the request is built, so an error in the flag lookup stops the email
             // from being sent.
-            if (await systemProvider.GetFeatureFlag(5))
+            if (await systemProvider.GetFeatureFlag(SystemFlag.NewCustomerPortal))
             {
                 // Link the email back to the retail portal
                 customerPortalBaseUrl = sessionContext.RelatedProducts.BlazorCustomerPortalUrl;

@@ -55,7 +55,7 @@ public class ProfileService : IProfileService
     public async Task<string>  GetCustomerPortalProductUrl()
     {
         //Get blazor flag here
-        var useBlazor = await GetFeatureFlag(5);
+        var useBlazor = await GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.NewCustomerPortal);
         // Feature flag 5 chooses between the two portal addresses; when it is off, the classic
         // CustomerPortalUrl is returned.
         if (useBlazor)

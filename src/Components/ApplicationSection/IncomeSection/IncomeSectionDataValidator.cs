@@ -279,7 +279,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
 
                 // A stored day of 99 stands for the last day of the month. The flag is recomputed
                 // on every run, so changing the day clears it again.
-                if (incomeSectionData.DayOfMonth1 == 99)
+                if (incomeSectionData.DayOfMonth1 == IncomeSectionConstants.LastDayNumber)
                 {
                     incomeSectionData.IsMonthlyLastDay = true;
                 }
@@ -288,7 +288,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.ApplicationSection.Inco
                     incomeSectionData.IsMonthlyLastDay = false;
                 }
 
-                if (incomeSectionData.DayOfMonth2 == 99)
+                if (incomeSectionData.DayOfMonth2 == IncomeSectionConstants.LastDayNumber)
                 {
                     incomeSectionData.IsDayOfMonth2Lastday = true;
                 }

@@ -76,7 +76,7 @@ public class IncomeSectionMapper
 				new()
 				{
 					Name = helper.ResourceString("LastDay"),
-					Value = 99,
+					Value = IncomeSectionConstants.LastDayNumber,
 				},
 			};
 
@@ -169,11 +169,11 @@ public class IncomeSectionMapper
 		// flag is set, the second-day flag is ignored.
 		if (application.Income?.IsMonthlyLastDay is true)
 		{
-			data.DayOfMonth1 = 99;
+			data.DayOfMonth1 = IncomeSectionConstants.LastDayNumber;
 		}
 		else if (application.Income?.IsDayOfMonth2Lastday is true)
 		{
-			data.DayOfMonth2 = 99;
+			data.DayOfMonth2 = IncomeSectionConstants.LastDayNumber;
 		}
 
 		// If IsDirectDeposit is null, PayrollMethod stays unset instead of defaulting to Check.
