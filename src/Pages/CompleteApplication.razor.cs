@@ -48,7 +48,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                 throw new Exception("No customer portal url was found");
             }
 
-            // CXLMS-155: New Offers Page Migration
+            // New offers page
             var useNewOffers = await SystemProvider.GetFeatureFlag(Zenlaria.Lms.Api.Enumeration.SystemFlag.ApplicationOffers);
             if (useNewOffers)
             {
@@ -103,7 +103,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                 }
                 else if (!applicationInitialSubmitReponse.IsApproved)
                 {
-                    // CXLMS-155: New Offers Page Migration
+                    // New offers page
                     if (useNewOffers)
                     {
                         await this.ApplicationProvider.SendDecisionEmail(ApplicationId, CancellationToken.None);
@@ -125,7 +125,7 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Pages
                     // update the database to reflect we have resumed the identity verification
                     await IdentityVerifyProvider.UpdateCustomerWorkflow(ApplicationId, CancellationToken.None);
                     destination = $"loan-application/{ApplicationId}/offers";
-                    // CXLMS-155: New Offers Page Migration
+                    // New offers page
                     if (useNewOffers)
                     {
                         NavigationManager.NavigateTo(destination, false, false);
