@@ -53,22 +53,22 @@ namespace Zenlaria.Lms.App.LoanApplication.UI.Components.Offers
             fundingMethodsList = OffersService.FundingMethodsList;
             selectedFundingMethod = OffersService.SelectedFundingMethod;
             isAddCardDisabled = OffersService.IsAddCardDisabled;
-            (string supportEmail, string supportPhoneNumber, string supportUrl) support = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value, CancellationToken.None);
+            (string supportPhoneNumber, string supportEmail, string supportUrl) support = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId.Value, CancellationToken.None);
 
             // Both contacts present uses the two-placeholder text; exactly one uses the
             // single-placeholder text with whichever is set; neither falls back to a text with no
             // placeholders.
-            if (!string.IsNullOrWhiteSpace(support.supportEmail) && !string.IsNullOrWhiteSpace(support.supportPhoneNumber))
+            if (!string.IsNullOrWhiteSpace(support.supportPhoneNumber) && !string.IsNullOrWhiteSpace(support.supportEmail))
             {
-                ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], support.supportEmail, support.supportPhoneNumber);
+                ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], support.supportPhoneNumber, support.supportEmail);
             }
-            else if (!string.IsNullOrWhiteSpace(support.supportEmail) && string.IsNullOrWhiteSpace(support.supportPhoneNumber))
-            {
-                ContactSupport = string.Format(MiscStrings["Contact_Support"], support.supportEmail);
-            }
-            else if (string.IsNullOrWhiteSpace(support.supportEmail) && !string.IsNullOrWhiteSpace(support.supportPhoneNumber))
+            else if (!string.IsNullOrWhiteSpace(support.supportPhoneNumber) && string.IsNullOrWhiteSpace(support.supportEmail))
             {
                 ContactSupport = string.Format(MiscStrings["Contact_Support"], support.supportPhoneNumber);
+            }
+            else if (string.IsNullOrWhiteSpace(support.supportPhoneNumber) && !string.IsNullOrWhiteSpace(support.supportEmail))
+            {
+                ContactSupport = string.Format(MiscStrings["Contact_Support"], support.supportEmail);
             }
             else
             {

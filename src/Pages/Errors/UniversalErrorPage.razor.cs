@@ -30,7 +30,7 @@ public class UniversalErrorPage : ComponentBase
     [Inject]
     private IStringLocalizer<OffersStrings> OffersStrings { get; set; }
 
-    private (string SupportNumber, string SupportUrl, string SupportEmail) SupportNumberOrURL { get; set; } = (string.Empty, string.Empty, string.Empty);
+    private (string SupportNumber, string SupportEmail, string SupportUrl) SupportNumberOrURL { get; set; } = (string.Empty, string.Empty, string.Empty);
 
     protected override async Task OnInitializedAsync()
     {

@@ -24,7 +24,7 @@ public partial class LOC : ComponentBase, IDisposable
     private bool isEnabledSetLOCDrawToLoanAmount;
     private string payFrequency = string.Empty;
     private bool isDrawValid = true;
-    private (string SupportPhone, string SupportUrl, string SupportEmail) supportNumberOrUrl = (string.Empty, string.Empty, string.Empty);
+    private (string SupportPhone, string SupportEmail, string SupportUrl) supportNumberOrUrl = (string.Empty, string.Empty, string.Empty);
     private string ContactSupport = string.Empty;
 
     #endregion
@@ -78,20 +78,20 @@ public partial class LOC : ComponentBase, IDisposable
         await GetRules();
 
         Configure();
-        // The support text picks a format by which of phone and URL are non-blank; with neither,
-        // the no-URL message is used. The email part of the tuple is not read here.
+        // The support text picks a format by which of phone and email are non-blank; with neither,
+        // the no-URL message is used. The URL part of the tuple is not read here.
         supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value, CancellationToken.None);
-        if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
-            ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportUrl);
+            ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportEmail);
         }
-        else if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        else if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
             ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportPhone);
         }
-        else if (string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        else if (string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
-            ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportUrl);
+            ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportEmail);
         }
         else
         {

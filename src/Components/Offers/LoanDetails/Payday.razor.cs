@@ -15,7 +15,7 @@ public partial class Payday : ComponentBase, IDisposable
     private LoanValues loanValues = null!;
     private decimal? loanAmount;
     private decimal repaymentAmount;
-    private (string SupportPhone, string SupportUrl, string SupportEmail) supportNumberOrUrl = (string.Empty, string.Empty, string.Empty);
+    private (string SupportPhone, string SupportEmail, string SupportUrl) supportNumberOrUrl = (string.Empty, string.Empty, string.Empty);
     private string ContactSupport = string.Empty;
 
     #endregion
@@ -62,17 +62,17 @@ public partial class Payday : ComponentBase, IDisposable
         Configure();
 
         supportNumberOrUrl = await CompanyConfigurationProvider.GetCompanySupportConfiguration(OffersService.AppId!.Value, CancellationToken.None);
-        if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
-            ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportUrl);
+            ContactSupport = string.Format(MiscStrings["Contact_Support_Email"], supportNumberOrUrl.SupportPhone, supportNumberOrUrl.SupportEmail);
         }
-        else if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        else if (!string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
             ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportPhone);
         }
-        else if (string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportUrl))
+        else if (string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportPhone) && !string.IsNullOrWhiteSpace(supportNumberOrUrl.SupportEmail))
         {
-            ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportUrl);
+            ContactSupport = string.Format(MiscStrings["Contact_Support"], supportNumberOrUrl.SupportEmail);
         }
         else
         {
