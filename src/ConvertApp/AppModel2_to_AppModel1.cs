@@ -23,14 +23,14 @@ namespace ConvertApp
             }
         }
 
-        public AppModel2_to_AppModel1(ApplicationModelV2 app1V2){
+        public AppModel2_to_AppModel1(ApplicationModelV2 applicationV2){
             _appModel = new ApplicationModel();
 
-            ConvertApplications(app1V2.PrimaryApplicant);
+            ConvertApplications(applicationV2.PrimaryApplicant);
 
             // CoBorrowers must not be null; only the first entry is converted.
-            if(app1V2.CoBorrowers.Count > 0){
-                _coBorrower =  new AppModel2_to_AppModel1(app1V2.CoBorrowers[0]).ConvertedApplicationV1Model;
+            if(applicationV2.CoBorrowers.Count > 0){
+                _coBorrower =  new AppModel2_to_AppModel1(applicationV2.CoBorrowers[0]).ConvertedApplicationV1Model;
             }
             
         }
@@ -42,40 +42,40 @@ namespace ConvertApp
         /// Applicant must run before Address, PhoneNumbers, Identification and the Applicant.*
         /// lines below, because it creates the ApplicantModel they write into.
         /// </summary>
-        private void ConvertApplications(ApplicantModelV2 app2Model){
+        private void ConvertApplications(ApplicantModelV2 applicantV2){
 
             // Replaces any model set by the caller, so every call starts from an empty V1
             // application.
             _appModel = new ApplicationModel();
 
 
-            PreQualification(app2Model);
+            PreQualification(applicantV2);
 
-            Applicant(app2Model);
+            Applicant(applicantV2);
 
-            Address(app2Model);
+            Address(applicantV2);
 
-            PhoneNumbers(app2Model);
+            PhoneNumbers(applicantV2);
 
-            Employment(app2Model);
+            Employment(applicantV2);
 
-            Identification(app2Model);
+            Identification(applicantV2);
             
-            Income(app2Model);
+            Income(applicantV2);
 
-            Vehicles(app2Model);
-            LoanApplicationLink(app2Model);
+            Vehicles(applicantV2);
+            LoanApplicationLink(applicantV2);
 
-            _appModel.Bank = app2Model.Bank;
+            _appModel.Bank = applicantV2.Bank;
 
-            _appModel.Applicant.Card = app2Model.Card;
+            _appModel.Applicant.Card = applicantV2.Card;
 
-            _appModel.Applicant.DocumentResponses = app2Model.DocumentResponses;
+            _appModel.Applicant.DocumentResponses = applicantV2.DocumentResponses;
             _appModel.Applicant.ApplicationConsentDocs = new List<ApplicationConsentDocumentActionsResponseModel>();
-            _appModel.Applicant.ApplicationConsentDocs = app2Model.ApplicationConsentDocs;
-            _appModel.Applicant.Misc = app2Model.Misc;
+            _appModel.Applicant.ApplicationConsentDocs = applicantV2.ApplicationConsentDocs;
+            _appModel.Applicant.Misc = applicantV2.Misc;
             // Sets the same value Applicant already assigned.
-            _appModel.PersonalProperty = app2Model.PersonalProperty;
+            _appModel.PersonalProperty = applicantV2.PersonalProperty;
            
         }
         private void Applicant(ApplicantModelV2 v2_Applicant){

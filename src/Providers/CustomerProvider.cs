@@ -55,13 +55,11 @@ public class CustomerProvider
     /// </summary>
     public async Task<Zenlaria.App.Components.Models.BlackbookResponse> GetVehiclesByVin(string vin)
     {
-        var temp = await sessionContext.RelatedProducts.ApiUrl
+        return await sessionContext.RelatedProducts.ApiUrl
                                                 .WithHeader("x-api-key", sessionContext.ApiKey)
                                                 .WithOAuthBearerToken(sessionContext.AuthenticationToken)
                                                 .AppendPathSegment($"api/appraisal/BlackBookSOAP/PassengerVehiclesByVin/" + vin)
                                                 .GetJsonAsync<Zenlaria.App.Components.Models.BlackbookResponse>();
-
-        return temp;
     }
 
     /// <summary>

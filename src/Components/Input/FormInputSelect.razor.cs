@@ -112,9 +112,9 @@ public partial class FormInputSelect<TOption, TValue> : FormInputBase<Applicatio
 
         if (!success)
             return false;
-        var success2 = FieldHandler.GetOption(parsedValue, FieldConfiguration.Items, out TOption val);
+        var optionFound = FieldHandler.GetOption(parsedValue, FieldConfiguration.Items, out TOption val);
 
-        if (!success2)
+        if (!optionFound)
             return false;
 
         result = parsedValue;

@@ -258,10 +258,10 @@ public partial class LOC : ComponentBase, IDisposable
     /// <summary>
     /// Called when the Is Draw? value changes and validates the LOC active boolean.
     /// </summary>
-    /// <param name="isDrawValue">Whether no draw is taken.</param>
-    private Task IsDrawChanged(object isDrawValue)
+    /// <param name="isNoDrawValue">Whether no draw is taken.</param>
+    private Task IsDrawChanged(object isNoDrawValue)
     {
-        isNoDraw = (bool)isDrawValue;
+        isNoDraw = (bool)isNoDrawValue;
         OffersService.SetIsNoDraw(isNoDraw);
         if (isNoDraw)
         {
