@@ -161,10 +161,10 @@ public class GeneralSectionComponent : ComponentBase
             hasLastNameFromPrequal = string.IsNullOrWhiteSpace(Data.LastName)? false: true;
             hasSuffixFromPrequal = string.IsNullOrWhiteSpace(Data.Suffix)? false: true;
             hasEmailAddressFromPrequal = string.IsNullOrWhiteSpace(Data.EmailAddress)? false: true;
-            hasBirthDateFromPrequal = !Convert.ToBoolean(!Data.BirthDate.HasValue);
+            hasBirthDateFromPrequal = Data.BirthDate.HasValue;
             hasSsnFromPrequal = string.IsNullOrWhiteSpace(Data.SSN)? false: true;
             hasPrimaryPhoneNumberFromPrequal = string.IsNullOrWhiteSpace(Data.PrimaryPhoneNumber)? false: true;
-            hasPrimaryPhoneTypeIdFromPrequal = !Convert.ToBoolean(!Data.PrimaryPhoneTypeId.HasValue);
+            hasPrimaryPhoneTypeIdFromPrequal = Data.PrimaryPhoneTypeId.HasValue;
         }
     }
 

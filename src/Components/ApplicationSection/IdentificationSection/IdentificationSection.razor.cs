@@ -51,7 +51,7 @@ public partial class IdentificationSection
 			Data.IdStateAbbreviation = Application.PreQualificationSection.Data.IdStateAbbreviation;
 
 			// This is true when a type id was supplied, so the type select is disabled.
-			hasIdentificationTypeIdFromPrequal = !Convert.ToBoolean(!Data.IdentificationTypeId.HasValue);
+			hasIdentificationTypeIdFromPrequal = Data.IdentificationTypeId.HasValue;
 			// A blank or whitespace-only value leaves the field editable.
 			hasNumberFromPrequal = !string.IsNullOrWhiteSpace(Data.Number);
 			hasStateAbbreviationFromPrequal = !string.IsNullOrWhiteSpace(Data.IdStateAbbreviation);

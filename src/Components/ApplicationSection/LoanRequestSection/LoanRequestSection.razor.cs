@@ -60,8 +60,8 @@ public partial class LoanRequestSection : ComponentBase
 
 			// Locks only when pre-qualification actually gave a value; a null there leaves the
 			// field empty and editable.
-			hasPurposeOfLoanFromPreQual = Convert.ToBoolean(Data.PurposeOfLoanId.HasValue);
-			hasLoanRequestAmountFromPreQual = Convert.ToBoolean(Data.AmountRequested.HasValue);
+			hasPurposeOfLoanFromPreQual = Data.PurposeOfLoanId.HasValue;
+			hasLoanRequestAmountFromPreQual = Data.AmountRequested.HasValue;
 
 		}
 
