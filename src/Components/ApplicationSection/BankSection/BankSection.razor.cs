@@ -151,33 +151,42 @@ public partial class BankSection
         // info is fetched and the iframe set up again on each re-render.
         if (SessionContext.IsAuthenticated && showOmniaPay)
         {
-            try
-            {
-                OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
-                string finixAccountId = response.ApplicationId;
-                string environment = "Sandbox";
+            await SetUpBankForm(false);
+        }
+    }
 
-                // An empty provider application id means the embedded form is never set up, leaving
-                // the container div empty.
-                if (!string.IsNullOrWhiteSpace(finixAccountId))
+    /// <summary>
+    /// Fetches the bank info and sets up the embedded bank form. A failure of the provider or JS
+    /// call is logged and shown through opErrors.
+    /// </summary>
+    private async Task SetUpBankForm(bool isChange)
+    {
+        try
+        {
+            OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
+            string finixAccountId = response.ApplicationId;
+            string environment = "Sandbox";
+
+            // An empty provider application id means the embedded form is never set up, leaving
+            // the container div empty.
+            if (!string.IsNullOrWhiteSpace(finixAccountId))
+            {
+                if (!response.IsSandbox)
                 {
-                    if (!response.IsSandbox)
-                    {
-                        environment = "Live";
-                    }
-
-                    string lang = await AppJavascript.GetCulture();
-
-                    // The final flag is false here and true from ChangeBank; its meaning lies in the
-                    // script.
-                    await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, false);
+                    environment = "Live";
                 }
+
+                string lang = await AppJavascript.GetCulture();
+
+                // The final flag is false after a render and true from ChangeBank; its meaning
+                // lies in the script.
+                await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, isChange);
             }
-            catch (Exception ex)
-            {
-                Logger.LogError(ex, "Failed while setting up the bank form");
-                opErrors = StringResource["BankResponseErrorTryAgain", ex.Message];
-            }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Failed while setting up the bank form");
+            opErrors = StringResource["BankResponseErrorTryAgain", ex.Message];
         }
     }
 
@@ -406,8 +415,8 @@ public partial class BankSection
     }
 
     /// <summary>
-    /// async void: exceptions from the provider or JS call are caught here, logged and shown
-    /// through opErrors, since the caller cannot observe them.
+    /// async void: the caller cannot observe exceptions, so SetUpBankForm catches those of the
+    /// provider or JS call and shows them through opErrors.
     /// </summary>
     private async void ChangeBank()
     {
@@ -429,29 +438,7 @@ public partial class BankSection
         showOmniaPay = true;
         showOmniaPayChange = false;
 
-        try
-        {
-            OmniaPayBankInfo response = await BankProvider.GetOmniaPayBankInfo();
-            string finixAccountId = response.ApplicationId;
-            string environment = "Sandbox";
-
-            if (!string.IsNullOrWhiteSpace(finixAccountId))
-            {
-                if (!response.IsSandbox)
-                {
-                    environment = "Live";
-                }
-
-                string lang = await AppJavascript.GetCulture();
-
-                await Js.InvokeVoidAsync("setFinixBankIframe", environment, finixAccountId, lang, true);
-            }
-        }
-        catch (Exception ex)
-        {
-            Logger.LogError(ex, "Failed while setting up the bank form after changing bank");
-            opErrors = StringResource["BankResponseErrorTryAgain", ex.Message];
-        }
+        await SetUpBankForm(true);
 
         StateHasChanged();
     }
