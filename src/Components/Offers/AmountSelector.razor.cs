@@ -49,15 +49,7 @@ public partial class AmountSelector : ComponentBase, IDisposable
         display = true;
     }
 
-    /// <summary>
-    /// async void means errors from UpdateLoanAmount are not seen by the caller.
-    /// </summary>
-    private async void LoanAmountChanged(decimal amount)
-    {
-        await ApplyLoanAmount(amount);
-    }
-
-    private async Task ApplyLoanAmount(decimal amount)
+    private async Task LoanAmountChanged(decimal amount)
     {
         OffersService.SetIsValidAmount(true);
 
@@ -86,7 +78,7 @@ public partial class AmountSelector : ComponentBase, IDisposable
 
     private async Task EnterButtonPressed()
     {
-        await ApplyLoanAmount(loanAmount);
+        await LoanAmountChanged(loanAmount);
         await EnterPressed.InvokeAsync(true);
     }
 
