@@ -504,8 +504,9 @@ public class LoanApplicationService
 	{
 		var applicationId = application?.ApplicationId ?? default;
 
-		// Each step down the chain lowers a counter copied from borrowerNumber. For example, 2 moves to the co-borrower
-		// and the counter ends at 1; a number past the end of the chain reaches null and throws.
+		// Each step down the chain lowers a counter copied from borrowerNumber. For example, 2
+		// moves to the co-borrower and the counter ends at 1; a number past the end of the chain
+		// reaches null and throws.
 		var remainingSteps = borrowerNumber;
 		while (application != null && remainingSteps > 1)
 		{
