@@ -71,15 +71,11 @@ public class OfferTests
     public async Task A_line_of_credit_draw_must_lie_between_the_minimum_draw_and_the_loan_amount_unless_none_is_taken(int? draw, bool valid)
     {
         using var ctx = new TestApp();
-        var app = await OpenTheOffers(ctx);
-        Click(app, "button", "Decline protection");
-        Click(app, "button.loan-selection-btn", "Line of Credit");
-        app.WaitForAssertion(() => app.Find("#draw-amount-textbox"));
-        app.Find("#autopay-checkbox").Change(true);
+        var app = await OpenTheLineOfCredit(ctx);
 
         // The draw box keeps a typed draw within these bounds, so only the service can set one outside them.
         if (draw is null)
-            app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox").Change(true);
+            NoDraw(app).Change(true);
         else
             ctx.Services.GetRequiredService<OffersService>().SetDrawAmount(draw.Value);
 
@@ -93,15 +89,10 @@ public class OfferTests
     public async Task Taking_a_draw_again_after_choosing_none_submits_the_loan_amount_less_the_draw_fee_as_proceeds()
     {
         using var ctx = new TestApp();
-        var app = await OpenTheOffers(ctx);
-        Click(app, "button", "Decline protection");
-        Click(app, "button.loan-selection-btn", "Line of Credit");
-        app.WaitForAssertion(() => app.Find("#draw-amount-textbox"));
-        app.Find("#autopay-checkbox").Change(true);
-        var noDraw = () => app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox");
+        var app = await OpenTheLineOfCredit(ctx);
 
-        noDraw().Change(true);
-        noDraw().Change(false);
+        NoDraw(app).Change(true);
+        NoDraw(app).Change(false);
 
         app.WaitForAssertion(() => Assert.Contains("$2375.00", app.FindAll(".loan-details-section").Single(d => d.TextContent.Contains("Net proceeds")).TextContent));
         Click(app, "button", "Submit");
@@ -197,6 +188,19 @@ public class OfferTests
         app.WaitForAssertion(() => Assert.Single(app.FindAll(selector), e => e.TextContent.Contains(text) && !e.HasAttribute("disabled")));
         app.FindAll(selector).Single(e => e.TextContent.Contains(text)).Click();
     }
+
+    /// <summary>The offers with protection declined, Line of Credit chosen and autopay on.</summary>
+    private static async Task<IRenderedComponent<App>> OpenTheLineOfCredit(TestApp ctx)
+    {
+        var app = await OpenTheOffers(ctx);
+        Click(app, "button", "Decline protection");
+        Click(app, "button.loan-selection-btn", "Line of Credit");
+        app.WaitForAssertion(() => app.Find("#draw-amount-textbox"));
+        app.Find("#autopay-checkbox").Change(true);
+        return app;
+    }
+
+    private static IElement NoDraw(IRenderedComponent<App> app) => app.FindAll("input[type=checkbox]").Single(box => box.Id != "autopay-checkbox");
 
     private static ApplicationSubmitRequest Submitted(HttpTest http) =>
         JsonConvert.DeserializeObject<ApplicationSubmitRequest>(http.CallLog.Single(c => c.Request.Url.ToString() == Submit).RequestBody);
