@@ -676,11 +676,12 @@ public class LoanApplicationService
 		//If a customer is attached let's validate any existing user
 		if (applicationModel.Applicant.CustomerId.HasValue)
 		{
-			// Access starts as false, so an unauthenticated user, a store personnel user, or a
-			// failed verification call all end in the redirect below.
+			// Access starts as false, so an unauthenticated user or a failed verification call ends
+			// in the redirect below; a store personnel user keeps access without the check.
 			var hasAccess = false;
 			if (sessionContext.IsAuthenticated)
 			{
+				hasAccess = sessionContext.UserKind == UserKind.StorePersonnel;
 				//if the user's role is a partner or a operator, the following stetment will affect his profile and will lead to an error
 				if (!(sessionContext.UserKind.HasValue && sessionContext.UserKind == UserKind.StorePersonnel))
 				{

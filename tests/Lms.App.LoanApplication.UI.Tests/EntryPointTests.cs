@@ -81,6 +81,26 @@ public class EntryPointTests
     }
 
     [Fact]
+    public async Task Store_personnel_opening_a_customers_application_stay_signed_in_on_it()
+    {
+        using var ctx = new TestApp();
+        ctx.Http.ForCallsTo(Api + "/authenticate/handoff/s1").RespondWithJson(new
+        {
+            username = "sam", token = "jwt-s", targetRelativePage = $"loan-application/{Id}/1", userKind = "StorePersonnel"
+        });
+        ctx.Http.ForCallsTo($"{Api}/application/v2/{Id}")
+            .RespondWithJson(new { PrimaryApplicant = new { CustomerId = 7, FirstName = "Ann" }, CoBorrowers = Array.Empty<object>() });
+        ctx.Http.ForCallsTo($"{Api}/customerportal/refinance/checkForLoan/{Id}").RespondWithJson(0);
+        AnswerTheLandingPages(ctx.Http);
+        await ctx.Start("/h/s1");
+
+        var app = ctx.Render<App>();
+
+        app.WaitForAssertion(() => Assert.Equal($"http://localhost/loan-application/{Id}/1#general", Nav(ctx).Uri));
+        Assert.True(ctx.Services.GetRequiredService<Core.SessionContext>().IsAuthenticated);
+    }
+
+    [Fact]
     public async Task A_new_application_from_the_portal_opens_at_its_start_section_pre_qualification()
     {
         using var ctx = new TestApp();
