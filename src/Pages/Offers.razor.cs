@@ -436,9 +436,10 @@ public class Offers : ComponentBase, IDisposable
                     (SessionContext.UserKind != null && SessionContext.UserKind == UserKind.Associate))
                 {
                     NavigationManager.NavigateTo(retailPortalUrl + "/home", false);
+                    return;
                 }
 
-                // A positive check for this log entry takes priority over every other destination
+                // A positive check for this log entry takes priority over the destinations below
                 // and routes through the lexisnexis page with the e-sign link, application and
                 // loan id.
                 if (await OffersProvider.CheckSASLogForOTPResponse(AppId.ToString()))

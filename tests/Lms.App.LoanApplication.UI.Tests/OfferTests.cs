@@ -48,6 +48,21 @@ public class OfferTests
         ctx.Http.ShouldHaveCalled(Api + "/authenticate/handoff/create").WithRequestBody("*\"TargetRelativePage\":\"/document-requests/upload\"*");
     }
 
+    [Fact]
+    public async Task An_associate_who_submits_an_offer_goes_to_the_retail_portal()
+    {
+        using var ctx = new TestApp();
+        var app = await OpenTheOffers(ctx);
+        await app.InvokeAsync(() => ctx.Services.GetRequiredService<Core.SessionContext>().CompleteLogin("avery", "jwt-a", Zenlaria.Lms.Api.Enumeration.UserKind.Associate));
+        Click(app, "button", "Decline protection");
+        app.Find("#autopay-checkbox").Change(true);
+        Click(app, "button", "Submit");
+
+        app.WaitForAssertion(() => ctx.Http.ShouldHaveCalled(Submit));
+        app.WaitForAssertion(() => Assert.Equal("http://retail.test/home", ctx.Services.GetRequiredService<NavigationManager>().Uri));
+        ctx.Http.ShouldNotHaveCalled(Api + "/authenticate/handoff/create");
+    }
+
     [Theory]
     [InlineData("1500", false)]
     [InlineData("2500", true)]
