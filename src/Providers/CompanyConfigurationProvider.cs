@@ -18,15 +18,12 @@ public class CompanyConfigurationProvider(SessionContext sessionContext)
     /// <returns>A task that represents the asynchronous operation. The task result contains the company configuration as a string.</returns>
     public async Task<string> GetCompanyConfiguration(CancellationToken cancellation)
     {
-        // Returns the raw response body without parsing it. Note that the path is the same
-        // "support" route that the authenticated tuple overload uses, but here it is sent without
-        // a bearer token.
+        // Returns the raw response body without parsing it.
         return await sessionContext.RelatedProducts.ApiUrl
             .WithHeader("x-api-key", sessionContext.ApiKey)
             .AppendPathSegment("api")
             .AppendPathSegment("company")
             .AppendPathSegment("configuration")
-            .AppendPathSegment("support")
             .GetStringAsync(cancellation);
     }
 
