@@ -127,8 +127,8 @@ public class BankSectionMapper
     }
 
     /// <summary>
-    /// Always reads the main borrower's bank, never a co-borrower's, and returns empty fields when
-    /// there is none.
+    /// Reads the bank of the model it is given (the co-borrower's section is loaded from the
+    /// co-borrower's own model), and returns empty fields when there is none.
     /// </summary>
     public BankSectionData MapToSection(ApplicationModel application)
     {
