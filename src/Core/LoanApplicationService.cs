@@ -681,7 +681,6 @@ public class LoanApplicationService
 			var hasAccess = false;
 			if (sessionContext.IsAuthenticated)
 			{
-				hasAccess = sessionContext.UserKind == UserKind.StorePersonnel;
 				//if the user's role is a partner or a operator, the following stetment will affect his profile and will lead to an error
 				if (!(sessionContext.UserKind.HasValue && sessionContext.UserKind == UserKind.StorePersonnel))
 				{
@@ -703,6 +702,10 @@ public class LoanApplicationService
 							Console.WriteLine("error verifying user: clearing sessions and logging out");
 						}
 					}
+				}
+				else
+				{
+					hasAccess = true;
 				}
 			}
 
